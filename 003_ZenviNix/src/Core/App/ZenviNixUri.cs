@@ -1,0 +1,34 @@
+using System;
+
+namespace ZenviNix.Core.App
+{
+    /// <summary>
+    /// Represents the base URIs for the API of a given ZenviNix Login environment.
+    /// </summary>
+    public class ZenviNixUri
+    {
+        private ZenviNixLoginEnvironment _Env;
+
+        public ZenviNixUri(ZenviNixLoginEnvironment env)
+        {
+            _Env = env;
+        }
+
+        /// <summary>
+        /// Gets the Data Sync (Public) URI for the current ZenviNixLoginEnvironment
+        /// </summary>
+        public Uri DataSyncPublic
+        {
+            get
+            {
+                switch (_Env)
+                {
+                    case ZenviNixLoginEnvironment.Beta: return new Uri("https://beta-ds.service.example/");
+                    case ZenviNixLoginEnvironment.Beta2: return new Uri("https://beta2-ds.service.example/");
+                    case ZenviNixLoginEnvironment.Acpt: return new Uri("https://ext-acpt-ds.service.example/");
+                    default: return new Uri("https://ds.service.example/");
+                }
+            }
+        }
+    }
+}
