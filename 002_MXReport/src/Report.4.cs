@@ -12,7 +12,7 @@ namespace MXReport
     /// <summary>
     /// Declares no fields and its constructor does nothing, so an instance carries no state.
     /// </summary>
-    class Report
+    partial class Report
     {
         public Report()
         {

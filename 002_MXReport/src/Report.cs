@@ -8,6 +8,7 @@ using ComponentFactory.Krypton.Toolkit;
 using NetOffice;
 using NetOffice.WordApi;
 using NetOffice.WordApi.Enums;
+using Application = NetOffice.WordApi.Application;
 namespace MXReport
 {
     partial class Report
