@@ -390,10 +390,10 @@ namespace NetOffice.WordApi
 
         public static void Read(string path, Document document)
         {
-            document.Body.AddRange(Read(path, document, 0));
+            document.Body.AddRange(ReadParagraphs(path, document));
         }
 
-        static List<Paragraph> Read(string path, Document document, int unused)
+        static List<Paragraph> ReadParagraphs(string path, Document document)
         {
             if (!File.Exists(path))
                 throw new COMException("Sorry, we couldn't find your file: " + path);
