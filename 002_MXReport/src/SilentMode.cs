@@ -66,7 +66,7 @@ namespace MXReport
                 PictureBox pictureBox = new PictureBox();
                 // The image file must sit in the startup folder; Image.FromFile throws
                 // FileNotFoundException otherwise.
-                pictureBox.Image = System.Drawing.Image.FromFile(System.Windows.Forms.Application.StartupPath + "\\MAXQDA.jpg");
+                pictureBox.Image = System.Drawing.Image.FromFile(Path.Combine(System.Windows.Forms.Application.StartupPath, "MAXQDA.jpg"));
                 pictureBox.SetBounds(175, 10, 50, 43);
                 label.Text = MessageBoxStringPleaseWait;
                 form.BackColor = Color.White;
