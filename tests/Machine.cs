@@ -20,6 +20,16 @@ namespace Tests
 
         public string Run(string exe, params string[] args)
         {
+            using (var process = Start(exe, args))
+            {
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return output;
+            }
+        }
+
+        public Process Start(string exe, params string[] args)
+        {
             var start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, exe) + "\" " + string.Join(" ", Array.ConvertAll(args, a => "\"" + a + "\"")))
             {
                 UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = Root
@@ -28,12 +38,7 @@ namespace Tests
             start.EnvironmentVariables["XDG_CONFIG_HOME"] = Path.Combine(Root, ".config");
             start.EnvironmentVariables["MONO_REGISTRY_PATH"] = Registry;
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
-            using (var process = Process.Start(start))
-            {
-                string output = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
-                return output;
-            }
+            return Process.Start(start);
         }
 
         public void Dispose()
