@@ -23,6 +23,12 @@ namespace NetOffice.WordApi.Enums
     public enum WdSeekView { wdSeekMainDocument = 0, wdSeekPrimaryHeader = 1, wdSeekPrimaryFooter = 4, wdSeekCurrentPageHeader = 9, wdSeekCurrentPageFooter = 10 }
     public enum WdFieldType { wdFieldPage = 33, wdFieldNumPages = 26 }
     public enum WdStatistic { wdStatisticWords = 0, wdStatisticLines = 1, wdStatisticPages = 2, wdStatisticParagraphs = 4 }
+    public enum WdExportFormat { wdExportFormatPDF = 17, wdExportFormatXPS = 18 }
+    public enum WdExportOptimizeFor { wdExportOptimizeForPrint = 0, wdExportOptimizeForOnScreen = 1 }
+    public enum WdExportRange { wdExportAllDocument = 0 }
+    public enum WdExportItem { wdExportDocumentContent = 0 }
+    public enum WdExportCreateBookmarks { wdExportCreateNoBookmarks = 0 }
+    public enum WdOpenFormat { wdOpenFormatAuto = 0, wdOpenFormatWebPages = 7 }
     public enum WdParagraphAlignment { wdAlignParagraphLeft = 0, wdAlignParagraphCenter = 1, wdAlignParagraphRight = 2, wdAlignParagraphJustify = 3 }
 }
 
@@ -81,6 +87,13 @@ namespace NetOffice.WordApi
         public Documents Documents { get; }
         public Selection Selection { get; }
         public Window ActiveWindow { get; }
+
+        public Application Application => (Application)this;
+
+        public void Activate() { }
+
+        /// <summary>A document stays valid until it is closed.</summary>
+        public bool IsObjectValid(object obj) => obj is Document document && Documents.List.Contains(document);
 
         public void Quit(params object[] options)
         {
@@ -169,6 +182,18 @@ namespace NetOffice.WordApi
         public void Close(params object[] options)
         {
             _documents.List.Remove(this);
+        }
+
+        public void Activate() { }
+
+        public Window ActiveWindow => Application.ActiveWindow;
+
+        /// <summary>Writes the body's text as a PDF or XPS file; the further arguments keep Word's defaults.</summary>
+        public void ExportAsFixedFormat(string outputFileName, WdExportFormat exportFormat, params object[] options)
+        {
+            var lines = Body.Select(p => p.Text.Replace("\f", "")).ToList();
+            if (exportFormat == WdExportFormat.wdExportFormatPDF) FixedFormat.WritePdf(outputFileName, lines);
+            else FixedFormat.WriteXps(outputFileName, lines);
         }
     }
 
@@ -348,6 +373,7 @@ namespace NetOffice.WordApi
 
     public class Window
     {
+        public int Hwnd => 0;
         internal Window(Selection selection) { Selection = selection; ActivePane = new Pane(selection); }
         public Selection Selection { get; }
         public Pane ActivePane { get; }

@@ -1,8 +1,6 @@
 using System;
 using System.Windows;
-using ZenviNix.Core.Debug;
 using ZenviNix.Core.Logging;
-using ZenviNix.DocMax.OutlookAddIn.Views;
 
 namespace ZenviNix.DocMax.OutlookAddIn
 {

@@ -2733,6 +2733,7 @@ namespace ZenviNix.DocMax.OutlookAddIn
             try
                 {
                 FormConfiguration settingsForm = new FormConfiguration();
+                settingsForm.DataContext = new ConfigurationViewModel();
                 settingsForm.WindowStartupLocation = WindowStartupLocation.CenterScreen;
                 settingsForm.ShowDialog();
                 }

@@ -220,7 +220,7 @@ namespace ZenviNix.FileFormat.Office
 
         public static bool IsInlineImage(Attachment attachment)
         {
-            return string.IsNullOrEmpty(GetCid(attachment));
+            return !string.IsNullOrEmpty(GetCid(attachment));
         }
     }
 }
