@@ -21,6 +21,10 @@ namespace ZenviNix.Core.App
         {
             get
             {
+                // The DataSyncPublic app setting points the sign-in at another server, such as a stand-in on this machine.
+                var setting = System.Configuration.ConfigurationManager.AppSettings["DataSyncPublic"];
+                if (!string.IsNullOrEmpty(setting))
+                    return new Uri(setting);
                 switch (_Env)
                 {
                     case ZenviNixLoginEnvironment.Beta: return new Uri("https://beta-ds.service.example/");
