@@ -107,6 +107,23 @@ namespace Tests
         }
 
         [Fact]
+        public void DocumentsConvertToPdfAndXps()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "in.txt"), "Dear (Anna)\nSee you");
+            Utils.ConvertDocumentToPdfOrXps(Path.Combine(folder, "in.txt"), Path.Combine(folder, "out.pdf"), true);
+            string pdf = File.ReadAllText(Path.Combine(folder, "out.pdf"));
+            Assert.StartsWith("%PDF", pdf);
+            Assert.Contains("(Dear \\(Anna\\)) '", pdf);
+            Utils.ConvertDocumentToPdfOrXps(Path.Combine(folder, "in.txt"), Path.Combine(folder, "out.xps"));
+            using (var xps = System.IO.Compression.ZipFile.OpenRead(Path.Combine(folder, "out.xps")))
+                Assert.Contains("UnicodeString=\"See you\"", new StreamReader(xps.GetEntry("Documents/1/Pages/1.fpage").Open()).ReadToEnd());
+            Assert.ThrowsAny<Exception>(() => Utils.ConvertDocumentToPdfOrXps(Path.Combine(folder, "missing.txt"), Path.Combine(folder, "none.pdf"), true));
+            Assert.False(File.Exists(Path.Combine(folder, "none.pdf")));
+        }
+
+        [Fact]
         public void SupportedTypesAndLogCategories()
         {
             Assert.Contains(".msg", DocumentSupportInfo.SupportedOutlookDocumentFileExtensions);
