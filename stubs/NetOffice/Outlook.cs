@@ -132,6 +132,7 @@ namespace NetOffice.OutlookApi
         public void Add(MailItem item)
         {
             item.Set(Get<MAPIFolder>("Folder"), "Parent");
+            item.State.Remove("FilePath");
             List.Add(item);
             Get<Items_ItemAddEventHandler>("ItemAdd")?.Invoke(item);
         }

@@ -94,15 +94,15 @@ namespace SignIn
 
         public void Dispose() => _Listener.Close();
 
-        /// <summary>SignIn.exe [users file] [prefix]: serves until Enter is pressed.</summary>
+        /// <summary>SignIn.exe [users file] [prefix]: serves until it is stopped.</summary>
         public static void Main(string[] args)
         {
             string usersFile = args.Length > 0 ? args[0] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users.json");
             string prefix = args.Length > 1 ? args[1] : "http://127.0.0.1:5080/";
             using (new SignInServer(usersFile, prefix))
             {
-                Console.WriteLine("Sign-in stand-in at " + prefix + " for the users of " + usersFile + "; Enter stops it.");
-                Console.ReadLine();
+                Console.WriteLine("Sign-in stand-in at " + prefix + " for the users of " + usersFile);
+                System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
             }
         }
     }

@@ -21,6 +21,10 @@ using System.Windows;
 using System.Xml;
 using ZenviNix.Core.Logging;
 using NetOffice.OfficeApi;
+// WPF does not run on Mono, so the add-in's messages use the Windows Forms message box.
+using MessageBox = System.Windows.Forms.MessageBox;
+using MessageBoxButton = System.Windows.Forms.MessageBoxButtons;
+using MessageBoxImage = System.Windows.Forms.MessageBoxIcon;
 
 namespace ZenviNix.DocMax.OutlookAddIn
 {
