@@ -38,6 +38,7 @@ namespace Tests
             start.EnvironmentVariables["XDG_CONFIG_HOME"] = Path.Combine(Root, ".config");
             start.EnvironmentVariables["MONO_REGISTRY_PATH"] = Registry;
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            start.EnvironmentVariables["MONO_EVENTLOG_TYPE"] = "local:" + Path.Combine(Root, "eventlog");
             return Process.Start(start);
         }
 

@@ -24,7 +24,7 @@ namespace Tests
         public Back()
         {
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "zenvinix-" + Guid.NewGuid().ToString("N")));
-            Server = new SignInServer(Path.Combine(Bin, "users.json"), "http://127.0.0.1:5081/");
+            Server = new SignInServer(Path.Combine(Bin, "users.json"), "http://127.0.0.1:5080/");
         }
 
         public static object Query(string drive, string sql)

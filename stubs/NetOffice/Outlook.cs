@@ -243,7 +243,7 @@ namespace NetOffice.OutlookApi
             }
             Body = message.TextBody ?? "";
             HTMLBody = message.HtmlBody ?? "";
-            foreach (var part in message.Attachments.OfType<MimePart>())
+            foreach (var part in message.BodyParts.OfType<MimePart>().Where(p => p.FileName != null))
             {
                 using (var stream = new MemoryStream())
                 {

@@ -11,6 +11,7 @@ using System.Xml.Linq;
 using NetOffice.OfficeApi;
 using NetOffice.OutlookApi;
 using NetOffice.OutlookApi.Enums;
+using ZenviNix.Core.Logging;
 using ZenviNix.DocMax.OutlookAddIn;
 
 namespace OutlookHost
@@ -54,6 +55,9 @@ namespace OutlookHost
                 }
             };
             confirm.Start();
+            // The add-in's installer registers its event source (kept by Mono where MONO_EVENTLOG_TYPE says).
+            if (!System.Diagnostics.EventLog.SourceExists(EventLogger.EventSourceName_OutlookAddin))
+                System.Diagnostics.EventLog.CreateEventSource(EventLogger.EventSourceName_OutlookAddin, EventLogger.EventLogName);
             var application = new Application();
             if (args.Length > 0 && args[0].StartsWith("version="))
             {
