@@ -124,6 +124,29 @@ namespace Tests
         }
 
         [Fact]
+        public void MailItemWrapperReadsSendOptionsCategoriesAndAttachments()
+        {
+            var application = new NetOffice.OutlookApi.Application();
+            var session = application.Session;
+            var mail = (NetOffice.OutlookApi.MailItem)session.OpenSharedItem(Path.Combine(Back.Bin, "mailbox", "Inbox-1.eml"));
+            using (var wrapper = new ZenviNix.DocMax.OutlookAddIn.Wrappers.MailItemWrapper(mail))
+            {
+                Assert.Equal(new[] { "invoice.pdf", "notes.txt" }, wrapper.Attachments.Select(a => a.FileName));
+                wrapper.AddCategory("Email Added to DocMax");
+                wrapper.AddCategory("Email Added to DocMax");
+                Assert.Equal("Email Added to DocMax", mail.Categories);
+                mail.UserProperties.Add("UserPropertySendOption").Value = "Bogus";
+                wrapper.SetDefaultSendOption();
+                Assert.Equal("DoNotAdd", mail.UserProperties.Find("UserPropertySendOption").Value);
+                mail.UserProperties.Find("UserPropertySendOption").Value = "AddWithDetails";
+                wrapper.SetDefaultSendOption();
+                Assert.Equal("AddWithDetails", mail.UserProperties.Find("UserPropertySendOption").Value);
+                wrapper.ClearCustomProperties();
+                Assert.False(wrapper.HasCustomProperty);
+            }
+        }
+
+        [Fact]
         public void SupportedTypesAndLogCategories()
         {
             Assert.Contains(".msg", DocumentSupportInfo.SupportedOutlookDocumentFileExtensions);
