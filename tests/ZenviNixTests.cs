@@ -68,12 +68,12 @@ namespace Tests
         }
 
         [Fact]
-        public void OneTimeAccessCodeWorksOnce()
+        public async System.Threading.Tasks.Task OneTimeAccessCodeWorksOnce()
         {
-            var token = ZenviNixLoginToken.RetrieveLoginTokenFromZenviNixOneTimeAccessAsync(ZenviNixLoginEnvironment.Prod, "ONE-TIME-1").Result;
+            var token = await ZenviNixLoginToken.RetrieveLoginTokenFromZenviNixOneTimeAccessAsync(ZenviNixLoginEnvironment.Prod, "ONE-TIME-1");
             Assert.Equal("anna@example.org", token.LoginName);
-            var again = Assert.Throws<AggregateException>(() => ZenviNixLoginToken.RetrieveLoginTokenFromZenviNixOneTimeAccessAsync(ZenviNixLoginEnvironment.Prod, "ONE-TIME-1").Result);
-            Assert.Contains("already used", again.InnerException.Message);
+            var again = await Assert.ThrowsAsync<Exception>(() => ZenviNixLoginToken.RetrieveLoginTokenFromZenviNixOneTimeAccessAsync(ZenviNixLoginEnvironment.Prod, "ONE-TIME-1"));
+            Assert.Contains("already used", again.Message);
         }
 
         [Fact]
