@@ -69,11 +69,14 @@ namespace Tests
         static ListBox List(Form form, int list) =>
             (ListBox)form.GetType().GetField("listBox" + list, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
 
-        static void ChooseAge(Form form)
+        /// <summary>Moves the variable to the right list with the dialog's first button.</summary>
+        static void Choose(Form form, string variable)
         {
-            List(form, 1).SetSelected(List(form, 1).Items.IndexOf("age"), true);
+            List(form, 1).SetSelected(List(form, 1).Items.IndexOf(variable), true);
             Click(form, 1);
         }
+
+        static void ChooseAge(Form form) => Choose(form, "age");
 
         /// <summary>Runs a report job, checks the count it prints and returns the documents' text.</summary>
         static string[] Report(Machine machine, Action<Form> choose, string export, string options, string count = "3")
@@ -165,17 +168,11 @@ namespace Tests
                     Click(form, 2);
                     Click(form, 4);
                     Assert.Empty(List(form, 2).Items);
-                    ChooseCity(form);
+                    Choose(form, "city");
                 }, Example, "variables");
                 Assert.Contains("Berlin", docs[0]);
                 Assert.DoesNotContain("34", docs[0]);
             }
-        }
-
-        static void ChooseCity(Form form)
-        {
-            List(form, 1).SetSelected(List(form, 1).Items.IndexOf("city"), true);
-            Click(form, 1);
         }
 
         [Fact]

@@ -19,6 +19,7 @@ namespace NetOffice.WordApi
 
         public static void WritePdf(string path, List<string> lines)
         {
+            var encoding = Encoding.GetEncoding(1252);
             var pages = Pages(lines).ToList();
             var objects = new List<string> { "<< /Type /Catalog /Pages 2 0 R >>", null, "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica /Encoding /WinAnsiEncoding >>" };
             var kids = new List<string>();
@@ -28,23 +29,24 @@ namespace NetOffice.WordApi
                 foreach (var line in page)
                     content.Append('(').Append(line.Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)")).Append(") '\n");
                 content.Append("ET");
-                objects.Add("<< /Length " + Encoding.GetEncoding(1252).GetByteCount(content.ToString()) + " >>\nstream\n" + content + "\nendstream");
+                objects.Add("<< /Length " + encoding.GetByteCount(content.ToString()) + " >>\nstream\n" + content + "\nendstream");
                 objects.Add("<< /Type /Page /Parent 2 0 R /MediaBox [0 0 595 842] /Resources << /Font << /F1 3 0 R >> >> /Contents " + (objects.Count) + " 0 R >>");
                 kids.Add(objects.Count + " 0 R");
             }
             objects[1] = "<< /Type /Pages /Kids [" + string.Join(" ", kids) + "] /Count " + pages.Count + " >>";
             var pdf = new StringBuilder("%PDF-1.4\n");
             var offsets = new List<int>();
-            var encoding = Encoding.GetEncoding(1252);
+            int position = encoding.GetByteCount(pdf.ToString());
             for (int i = 0; i < objects.Count; i++)
             {
-                offsets.Add(encoding.GetByteCount(pdf.ToString()));
-                pdf.Append(i + 1).Append(" 0 obj\n").Append(objects[i]).Append("\nendobj\n");
+                string text = (i + 1) + " 0 obj\n" + objects[i] + "\nendobj\n";
+                offsets.Add(position);
+                pdf.Append(text);
+                position += encoding.GetByteCount(text);
             }
-            int xref = encoding.GetByteCount(pdf.ToString());
             pdf.Append("xref\n0 ").Append(objects.Count + 1).Append("\n0000000000 65535 f \n");
             foreach (int offset in offsets) pdf.Append(offset.ToString("D10")).Append(" 00000 n \n");
-            pdf.Append("trailer\n<< /Size ").Append(objects.Count + 1).Append(" /Root 1 0 R >>\nstartxref\n").Append(xref).Append("\n%%EOF\n");
+            pdf.Append("trailer\n<< /Size ").Append(objects.Count + 1).Append(" /Root 1 0 R >>\nstartxref\n").Append(position).Append("\n%%EOF\n");
             File.WriteAllBytes(path, encoding.GetBytes(pdf.ToString()));
         }
 

@@ -203,7 +203,7 @@ namespace NetOffice.OutlookApi
         }
 
         /// <summary>Opens the item in an inspector, which raises NewInspector.</summary>
-        public Inspector Display() => ((Inspectors)Application.Inspectors).Open(this);
+        public Inspector Display() => Application.Inspectors.Open(this);
 
         internal MimeMessage ToMime()
         {
@@ -306,8 +306,7 @@ namespace NetOffice.OutlookApi
         internal string ContentId { get => Get<string>(); set => Set(value); }
         public PropertyAccessor PropertyAccessor => new PropertyAccessor(new Dictionary<string, object>
         {
-            ["http://schemas.microsoft.com/mapi/proptag/0x3712001F"] = ContentId,
-            ["http://schemas.microsoft.com/mapi/proptag/0x3712001E"] = ContentId
+            ["http://schemas.microsoft.com/mapi/proptag/0x3712001F"] = ContentId
         });
 
         public void SaveAsFile(string path) => File.WriteAllBytes(path, Content);
