@@ -66,6 +66,8 @@ namespace Tests
                 Assert.Equal("Invoice March.msg invoice.pdf notes.txt", Latest("SELECT string_agg(file_name, ' ' ORDER BY id) FROM document WHERE email_id = @email"));
                 Assert.Equal(2L, Latest("SELECT count(*) FROM document WHERE profile_id = 2 AND parent_id IS NOT NULL AND email_id = @email"));
                 Assert.True((long)Back.Query("north", "SELECT count(*) FROM log WHERE message = 'End: AddEmailsToDocMax from an explorer window.' AND logged > now() - interval '1 minute'") > 0);
+                Host(machine, "select=1,2", "ButtonAddExplorerClick");
+                Assert.Equal("Invoice March: Invoice March.msg invoice.pdf notes.txt; Meeting notes: Meeting notes.msg", Back.Query("north", "SELECT string_agg(subject || ': ' || files, '; ' ORDER BY e.id) FROM email e JOIN (SELECT email_id, string_agg(file_name, ' ' ORDER BY id) AS files FROM document GROUP BY email_id) d ON d.email_id = e.id WHERE e.id > (SELECT max(id) - 2 FROM email)"));
             }
         }
 
@@ -74,8 +76,10 @@ namespace Tests
         {
             using (var machine = Chosen())
             {
-                string output = Host(machine, "select=2", "OptionAddEmailChanged=false", "GetExplorerAddWithProfileButtonEnabled", "OptionAddAttachmentsChanged=true", "GetExplorerAddWithProfileButtonEnabled", "OptionAddAttachmentsChanged=false", "GetExplorerAddWithProfileButtonEnabled");
+                var emails = Back.Query("north", "SELECT count(*) FROM email");
+                string output = Host(machine, "select=2", "OptionAddEmailChanged=false", "GetExplorerAddWithProfileButtonEnabled", "OptionAddAttachmentsChanged=true", "GetExplorerAddWithProfileButtonEnabled", "ButtonAddExplorerClick", "OptionAddAttachmentsChanged=false", "GetExplorerAddWithProfileButtonEnabled");
                 Assert.Equal(new[] { "False", "True", "False" }, output.Split('\n').Where(l => l.StartsWith("GetExplorerAddWithProfileButtonEnabled")).Select(l => l.Split(' ')[1].Trim()));
+                Assert.Equal(emails, Back.Query("north", "SELECT count(*) FROM email"));
             }
         }
 

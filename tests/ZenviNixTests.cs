@@ -165,7 +165,13 @@ namespace Tests
             Assert.Contains("password is wrong", refused.Message);
             Assert.False(connector.IsLoggedIn);
 
-            connector.Login("anna@example.org", "secret");
+            var login = new System.Threading.Thread(() =>
+            {
+                System.Threading.SynchronizationContext.SetSynchronizationContext(new System.Windows.Forms.WindowsFormsSynchronizationContext());
+                connector.Login("anna@example.org", "secret");
+            });
+            login.Start();
+            Assert.True(login.Join(TimeSpan.FromSeconds(60)), "login waits on its own thread's synchronization context");
             Assert.True(connector.IsLoggedIn);
             Globals.Initialize();
             Assert.Equal(new[] { "Main drive", "North drive" }, Globals.BCMaxDrives.Select(d => d.DisplayText));
@@ -178,6 +184,7 @@ namespace Tests
             var info = new EmailFileAddInfo { IsMailItem = true, EmailInfo = email, FileName = file, FullText = "body", Attachments = new List<EmailFileAddInfo> { new EmailFileAddInfo { EmailInfo = email, FileName = file } } };
             int id = connector.PrepareEmail(new AddEmailsRequest { FilesToAdd = new List<EmailFileAddInfo> { info } });
             Assert.True(connector.AddPreparedEmailToDocMax(id, new List<AddEmailsRequest> { new AddEmailsRequest { DestinationBCMaxDriveManagerReference = "NORTH", DocumentProfileId = 2, Options = EmailRequestOptionFlags.AddEmail, FilesToAdd = new List<EmailFileAddInfo> { info } } }));
+            id = (int)Back.Query("north", "SELECT max(id) FROM email");
             Assert.Equal("Quarterly", Back.Query("north", "SELECT subject FROM email WHERE id = " + id));
             Assert.Equal(2L, Back.Query("north", "SELECT count(*) FROM document WHERE profile_id = 2 AND email_id = " + id));
             Assert.Equal(1L, Back.Query("north", "SELECT count(*) FROM document WHERE parent_id IS NOT NULL AND email_id = " + id));

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Npgsql;
 using ZenviNix.Core.App;
 using ZenviNix.Core.Logging;
@@ -32,14 +33,15 @@ namespace ZenviNix.DocMax.OutlookAddIn.BCMaxConnectors
 
         /// <summary>
         /// Throws with the sign-in service's reason when the login is refused; the add-in then
-        /// stays logged out.
+        /// stays logged out. The sign-in runs on the thread pool, as the calling thread waits for it
+        /// and may have a synchronization context that its awaits would post back to.
         /// </summary>
         public void Login(string user, string password)
         {
             _Token = null;
             try
             {
-                _Token = ZenviNixLoginToken.RetrieveLoginTokenFromZenviNixLoginAsync(ZenviNixLoginToken.GetLoginEnvironment(), user, password).GetAwaiter().GetResult();
+                _Token = Task.Run(() => ZenviNixLoginToken.RetrieveLoginTokenFromZenviNixLoginAsync(ZenviNixLoginToken.GetLoginEnvironment(), user, password)).GetAwaiter().GetResult();
             }
             catch (Exception ex)
             {
@@ -79,37 +81,34 @@ namespace ZenviNix.DocMax.OutlookAddIn.BCMaxConnectors
         }
 
         /// <summary>
-        /// Records the e-mail on the current drive and returns its id, which the added files refer to.
+        /// Records nothing: each e-mail is recorded with its documents, in the same transaction, when
+        /// they are added.
         /// </summary>
         public int PrepareEmail(AddEmailsRequest request)
         {
-            var email = request.FilesToAdd.First().EmailInfo;
-            using (var connection = Open(DocMaxOutlookGlobals.Instance.CurrentBCMaxDrive))
-            using (var command = new NpgsqlCommand("INSERT INTO email (subject, sender, recipients, sent) VALUES (@subject, @sender, @recipients, @sent) RETURNING id", connection))
-            {
-                command.Parameters.AddWithValue("subject", (object)email.Subject ?? DBNull.Value);
-                command.Parameters.AddWithValue("sender", (object)email.Sender ?? DBNull.Value);
-                command.Parameters.AddWithValue("recipients", string.Join("; ", email.Recipients.Concat(email.RecipientsCC).Concat(email.RecipientsBCC)));
-                command.Parameters.AddWithValue("sent", email.SentDateTime);
-                return (int)command.ExecuteScalar();
-            }
+            return 0;
         }
 
         /// <summary>
         /// Stores each request's files, with the attachments of an e-mail file under it, on the
-        /// request's drive and under its profile.
+        /// request's drive and under its profile, each file under the record of its own e-mail.
+        /// All of a drive's records are written in one transaction.
         /// </summary>
         public bool AddPreparedEmailToDocMax(int id, List<AddEmailsRequest> requests)
         {
-            foreach (var request in requests)
+            foreach (var driveRequests in requests.GroupBy(r => r.DestinationBCMaxDriveManagerReference))
             {
-                var drive = DocMaxOutlookGlobals.Instance.BCMaxDrives.First(d => d.ManagerReference == request.DestinationBCMaxDriveManagerReference);
+                var drive = DocMaxOutlookGlobals.Instance.BCMaxDrives.First(d => d.ManagerReference == driveRequests.Key);
+                var emailIds = new Dictionary<EmailAddInfo, int>();
                 using (var connection = Open(drive))
                 using (var transaction = connection.BeginTransaction())
                 {
-                    foreach (var file in request.FilesToAdd)
+                    foreach (var request in driveRequests)
                     {
-                        AddFile(connection, id, request, file, null);
+                        foreach (var file in request.FilesToAdd)
+                        {
+                            AddFile(connection, emailIds, request, file, null);
+                        }
                     }
                     transaction.Commit();
                 }
@@ -117,11 +116,27 @@ namespace ZenviNix.DocMax.OutlookAddIn.BCMaxConnectors
             return true;
         }
 
-        private static void AddFile(NpgsqlConnection connection, int id, AddEmailsRequest request, EmailFileAddInfo file, int? parentId)
+        private static int AddEmail(NpgsqlConnection connection, Dictionary<EmailAddInfo, int> emailIds, EmailAddInfo email)
+        {
+            if (!emailIds.TryGetValue(email, out int id))
+            {
+                using (var command = new NpgsqlCommand("INSERT INTO email (subject, sender, recipients, sent) VALUES (@subject, @sender, @recipients, @sent) RETURNING id", connection))
+                {
+                    command.Parameters.AddWithValue("subject", (object)email.Subject ?? DBNull.Value);
+                    command.Parameters.AddWithValue("sender", (object)email.Sender ?? DBNull.Value);
+                    command.Parameters.AddWithValue("recipients", string.Join("; ", email.Recipients.Concat(email.RecipientsCC).Concat(email.RecipientsBCC)));
+                    command.Parameters.AddWithValue("sent", email.SentDateTime);
+                    emailIds[email] = id = (int)command.ExecuteScalar();
+                }
+            }
+            return id;
+        }
+
+        private static void AddFile(NpgsqlConnection connection, Dictionary<EmailAddInfo, int> emailIds, AddEmailsRequest request, EmailFileAddInfo file, int? parentId)
         {
             using (var command = new NpgsqlCommand("INSERT INTO document (email_id, profile_id, options, file_name, content, is_mail_item, full_text, parent_id) VALUES (@email, @profile, @options, @name, @content, @mail, @text, @parent) RETURNING id", connection))
             {
-                command.Parameters.AddWithValue("email", id);
+                command.Parameters.AddWithValue("email", AddEmail(connection, emailIds, file.EmailInfo));
                 command.Parameters.AddWithValue("profile", request.DocumentProfileId);
                 command.Parameters.AddWithValue("options", (int)request.Options);
                 command.Parameters.AddWithValue("name", Path.GetFileName(file.FileName));
@@ -132,7 +147,7 @@ namespace ZenviNix.DocMax.OutlookAddIn.BCMaxConnectors
                 int fileId = (int)command.ExecuteScalar();
                 foreach (var attachment in file.Attachments ?? new List<EmailFileAddInfo>())
                 {
-                    AddFile(connection, id, request, attachment, fileId);
+                    AddFile(connection, emailIds, request, attachment, fileId);
                 }
             }
         }
