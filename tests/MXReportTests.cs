@@ -78,17 +78,18 @@ namespace Tests
 
         static void ChooseAge(Form form) => Choose(form, "age");
 
-        /// <summary>Runs a report job, checks the count it prints and returns the documents' text.</summary>
+        /// <summary>Runs a report job from the machine's folder into its relative folder out/, checks the count it prints and returns the documents' text.</summary>
         static string[] Report(Machine machine, Action<Form> choose, string export, string options, string count = "3")
         {
-            string output = machine.Path_("out") + "/";
             var console = Console.Out;
             var printed = new StringWriter();
             Console.SetOut(printed);
-            try { Assert.Empty(Main(choose, new[] { export, Path.Combine(Bin, "MXReport.dot"), output, "10", "100" }.Concat(options.Split(' ')).ToArray())); }
-            finally { Console.SetOut(console); }
+            string current = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = machine.Root;
+            try { Assert.Empty(Main(choose, new[] { export, Path.Combine(Bin, "MXReport.dot"), "out/", "10", "100" }.Concat(options.Split(' ')).ToArray())); }
+            finally { Console.SetOut(console); Environment.CurrentDirectory = current; }
             Assert.Equal(count, printed.ToString().Trim());
-            return Directory.GetFiles(output, "doc*.doc").OrderBy(f => f).Select(Text).ToArray();
+            return Directory.GetFiles(machine.Path_("out"), "doc*.doc").OrderBy(f => f).Select(Text).ToArray();
         }
 
         [Fact]

@@ -40,7 +40,7 @@ namespace MXReport
             form.Show();
             var log = new StreamWriter(Console.OpenStandardError()) { AutoFlush = true };
             var job = typeof(Report).GetMethod(options.Contains("byweight") ? "Rep_weight_dec" : "Rep");
-            object count = job.Invoke(new Report(), new object[] { progressBar, xmlDoc, "Paragraph", args[0], options.Contains("document"), options.Contains("quote"), options.Contains("source"), options.Contains("timestamp"), options.Contains("author"), options.Contains("weight"), options.Contains("variables"), int.Parse(args[3]), int.Parse(args[4]), "Please Wait!", "Codings", list, "Report", args[2], args[1], log });
+            object count = job.Invoke(new Report(), new object[] { progressBar, xmlDoc, "Paragraph", args[0], options.Contains("document"), options.Contains("quote"), options.Contains("source"), options.Contains("timestamp"), options.Contains("author"), options.Contains("weight"), options.Contains("variables"), int.Parse(args[3]), int.Parse(args[4]), "Please Wait!", "Codings", list, "Report", Path.GetFullPath(args[2]), args[1], log });
             form.Close();
             Console.WriteLine(count);
         }
