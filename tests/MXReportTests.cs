@@ -105,7 +105,7 @@ namespace Tests
                     Assert.Contains("<Title>Interview study</Title>", File.ReadAllText(Path.Combine(Bin, "MXReport_Init.xml")));
                 }
                 finally { File.WriteAllText(Path.Combine(Bin, "MXReport_Init.xml"), init); }
-                string text = Text(machine.Path_("Report.doc"));
+                string text = Text(machine.Path_("Report.docx"));
                 Assert.Contains("Interview study", text);
                 Assert.Contains("Interview Ben", text);
                 Assert.True(text.LastIndexOf("Work") < text.IndexOf("I like my job."));
@@ -122,7 +122,14 @@ namespace Tests
                 File.WriteAllText(machine.Path_("export.xml"), File.ReadAllText(Example).Replace("<PARAMS>", "<PARAMS><PARAM id=\"template\">" + machine.Path_("plain.txt") + "</PARAM>"));
                 Assert.True(Stopped(machine, machine.Path_("export.xml")));
                 Assert.True(Stopped(machine, machine.Path_("missing.xml")));
-                Assert.Equal(2, Directory.GetFiles(machine.Root).Length);
+                File.Copy(Path.Combine(Bin, "MXReport.dot"), machine.Path_("nocodings.dot"));
+                using (var doc = WordprocessingDocument.Open(machine.Path_("nocodings.dot"), true))
+                    doc.MainDocumentPart.Document.Descendants<DocumentFormat.OpenXml.Wordprocessing.BookmarkStart>().First(b => b.Name == "Codings").Remove();
+                File.WriteAllText(machine.Path_("export.xml"), File.ReadAllText(Example).Replace("<PARAMS>", "<PARAMS><PARAM id=\"template\">" + machine.Path_("nocodings.dot") + "</PARAM>"));
+                Assert.True(Stopped(machine, machine.Path_("export.xml")));
+                File.WriteAllText(machine.Path_("export.xml"), File.ReadAllText(Example).Replace(">Report</PARAM>", ">missing/Report</PARAM>"));
+                Assert.False(Stopped(machine, machine.Path_("export.xml")));
+                Assert.Equal(new[] { "export.xml", "nocodings.dot", "plain.txt" }, Directory.GetFiles(machine.Root).Select(Path.GetFileName).OrderBy(f => f));
             }
         }
 
@@ -173,6 +180,18 @@ namespace Tests
                 }, Example, "variables");
                 Assert.Contains("Berlin", docs[0]);
                 Assert.DoesNotContain("34", docs[0]);
+            }
+        }
+
+        [Fact]
+        public void ReportsWithAnUnreadableWeightReturnMinusOne()
+        {
+            using (var machine = new Machine(false))
+            {
+                string export = machine.Path_("export.xml");
+                File.WriteAllText(export, File.ReadAllText(Example).Replace("weight=\"90\"", "weight=\"x\""));
+                Report(machine, ChooseAge, export, "source", "-1");
+                Report(machine, ChooseAge, export, "byweight source", "-1");
             }
         }
 

@@ -219,6 +219,8 @@ namespace MXReport {
 	            oDoc = null;
 
 	            if (MainNode == null) {
+	                oWord.Quit(WdSaveOptions.wdDoNotSaveChanges);
+	                oWord.Dispose();
 	                return -3;
 	            }
 
@@ -287,7 +289,7 @@ namespace MXReport {
 											
 											String dateString = sample.Attributes["date"].Value;
 											if(dateString != ""){
-												DateTime enteredDate = DateTime.ParseExact(dateString, "yyyyMMddHHmmss", System.Globalization.CultureInfo.CurrentCulture);
+												DateTime enteredDate = DateTime.ParseExact(dateString, "yyyyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture);
 												dateString = enteredDate.ToShortDateString() + "  " + enteredDate.ToShortTimeString();
 											}
 											
@@ -402,7 +404,7 @@ namespace MXReport {
 											
 													String dateString = sample.Attributes["date"].Value;
 													if(dateString != ""){
-														DateTime enteredDate = DateTime.ParseExact(dateString, "yyyyMMddHHmmss", System.Globalization.CultureInfo.CurrentCulture);
+														DateTime enteredDate = DateTime.ParseExact(dateString, "yyyyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture);
 														dateString = enteredDate.ToShortDateString() + "  " + enteredDate.ToShortTimeString();
 													}
 			
@@ -515,7 +517,7 @@ namespace MXReport {
 													
 															String dateString = sample.Attributes["date"].Value;
 															if(dateString != ""){
-																DateTime enteredDate = DateTime.ParseExact(dateString, "yyyyMMddHHmmss", System.Globalization.CultureInfo.CurrentCulture);
+																DateTime enteredDate = DateTime.ParseExact(dateString, "yyyyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture);
 																dateString = enteredDate.ToShortDateString() + "  " + enteredDate.ToShortTimeString();
 															}
 					
@@ -628,7 +630,7 @@ namespace MXReport {
 															
 																	String dateString = sample.Attributes["date"].Value;
 																	if(dateString != ""){
-																		DateTime enteredDate = DateTime.ParseExact(dateString, "yyyyMMddHHmmss", System.Globalization.CultureInfo.CurrentCulture);
+																		DateTime enteredDate = DateTime.ParseExact(dateString, "yyyyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture);
 																		dateString = enteredDate.ToShortDateString() + "  " + enteredDate.ToShortTimeString();
 																	}
 							
@@ -741,7 +743,7 @@ namespace MXReport {
 																	
 																			String dateString = sample.Attributes["date"].Value;
 																			if(dateString != ""){
-																				DateTime enteredDate = DateTime.ParseExact(dateString, "yyyyMMddHHmmss", System.Globalization.CultureInfo.CurrentCulture);
+																				DateTime enteredDate = DateTime.ParseExact(dateString, "yyyyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture);
 																				dateString = enteredDate.ToShortDateString() + "  " + enteredDate.ToShortTimeString();
 																			}
 									
@@ -854,7 +856,7 @@ namespace MXReport {
 																			
 																					String dateString = sample.Attributes["date"].Value;
 																					if(dateString != ""){
-																						DateTime enteredDate = DateTime.ParseExact(dateString, "yyyyMMddHHmmss", System.Globalization.CultureInfo.CurrentCulture);
+																						DateTime enteredDate = DateTime.ParseExact(dateString, "yyyyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture);
 																						dateString = enteredDate.ToShortDateString() + "  " + enteredDate.ToShortTimeString();
 																					}
 											
@@ -967,7 +969,7 @@ namespace MXReport {
 																					
 																							String dateString = sample.Attributes["date"].Value;
 																							if(dateString != ""){
-																								DateTime enteredDate = DateTime.ParseExact(dateString, "yyyyMMddHHmmss", System.Globalization.CultureInfo.CurrentCulture);
+																								DateTime enteredDate = DateTime.ParseExact(dateString, "yyyyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture);
 																								dateString = enteredDate.ToShortDateString() + "  " + enteredDate.ToShortTimeString();
 																							}
 													
@@ -1080,7 +1082,7 @@ namespace MXReport {
 																							
 																									String dateString = sample.Attributes["date"].Value;
 																									if(dateString != ""){
-																										DateTime enteredDate = DateTime.ParseExact(dateString, "yyyyMMddHHmmss", System.Globalization.CultureInfo.CurrentCulture);
+																										DateTime enteredDate = DateTime.ParseExact(dateString, "yyyyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture);
 																										dateString = enteredDate.ToShortDateString() + "  " + enteredDate.ToShortTimeString();
 																									}
 															
@@ -1193,7 +1195,7 @@ namespace MXReport {
 																									
 																											String dateString = sample.Attributes["date"].Value;
 																											if(dateString != ""){
-																												DateTime enteredDate = DateTime.ParseExact(dateString, "yyyyMMddHHmmss", System.Globalization.CultureInfo.CurrentCulture);
+																												DateTime enteredDate = DateTime.ParseExact(dateString, "yyyyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture);
 																												dateString = enteredDate.ToShortDateString() + "  " + enteredDate.ToShortTimeString();
 																											}
 																	
@@ -1286,8 +1288,9 @@ namespace MXReport {
 				oStreamFile.WriteLine("finished create pages");
 
 
-	        }catch {
-
+	        }catch (Exception e) {
+				oStreamFile.WriteLine("create pages error: " + e.Message);
+				staticI = -1;
 	        }
 
 	        oWord.Quit(WdSaveOptions.wdDoNotSaveChanges);

@@ -211,6 +211,8 @@ namespace MXReport
 
                 if (xmlNodeSet1 == null)
                 {
+                    wa.Quit(WdSaveOptions.wdDoNotSaveChanges);
+                    wa.Dispose();
                     return -3;
                 }
 
@@ -259,7 +261,7 @@ namespace MXReport
                                     String Date = xmlNode3.Attributes.GetNamedItem("date").Value;
                                     if (Date != "")
                                     {
-                                        DateTime lt = System.DateTime.ParseExact(Date, "yyyyMMddHHmmss", CultureInfo.CurrentCulture);
+                                        DateTime lt = System.DateTime.ParseExact(Date, "yyyyMMddHHmmss", CultureInfo.InvariantCulture);
 
 
                                         Date = lt.ToShortDateString() + "  " + lt.ToShortTimeString();
@@ -400,7 +402,7 @@ namespace MXReport
                                             String Date = xmlNode5.Attributes.GetNamedItem("date").Value;
                                             if (Date != "")
                                             {
-                                                DateTime lt = System.DateTime.ParseExact(Date, "yyyyMMddHHmmss", CultureInfo.CurrentCulture);
+                                                DateTime lt = System.DateTime.ParseExact(Date, "yyyyMMddHHmmss", CultureInfo.InvariantCulture);
 
 
                                                 Date = lt.ToShortDateString() + "  " + lt.ToShortTimeString();
@@ -543,7 +545,7 @@ namespace MXReport
                                                     String Date = xmlNode5L4.Attributes.GetNamedItem("date").Value;
                                                     if (Date != "")
                                                     {
-                                                        DateTime lt = System.DateTime.ParseExact(Date, "yyyyMMddHHmmss", CultureInfo.CurrentCulture);
+                                                        DateTime lt = System.DateTime.ParseExact(Date, "yyyyMMddHHmmss", CultureInfo.InvariantCulture);
 
 
                                                         Date = lt.ToShortDateString() + "  " + lt.ToShortTimeString();
@@ -686,7 +688,7 @@ namespace MXReport
                                                             String Date = xmlNode5L5.Attributes.GetNamedItem("date").Value;
                                                             if (Date != "")
                                                             {
-                                                                DateTime lt = System.DateTime.ParseExact(Date, "yyyyMMddHHmmss", CultureInfo.CurrentCulture);
+                                                                DateTime lt = System.DateTime.ParseExact(Date, "yyyyMMddHHmmss", CultureInfo.InvariantCulture);
 
 
                                                                 Date = lt.ToShortDateString() + "  " + lt.ToShortTimeString();
@@ -827,7 +829,7 @@ namespace MXReport
                                                                     String Date = xmlNode5L6.Attributes.GetNamedItem("date").Value;
                                                                     if (Date != "")
                                                                     {
-                                                                        DateTime lt = System.DateTime.ParseExact(Date, "yyyyMMddHHmmss", CultureInfo.CurrentCulture);
+                                                                        DateTime lt = System.DateTime.ParseExact(Date, "yyyyMMddHHmmss", CultureInfo.InvariantCulture);
 
 
                                                                         Date = lt.ToShortDateString() + "  " + lt.ToShortTimeString();
@@ -968,7 +970,7 @@ namespace MXReport
                                                                             String Date = xmlNode5L7.Attributes.GetNamedItem("date").Value;
                                                                             if (Date != "")
                                                                             {
-                                                                                DateTime lt = System.DateTime.ParseExact(Date, "yyyyMMddHHmmss", CultureInfo.CurrentCulture);
+                                                                                DateTime lt = System.DateTime.ParseExact(Date, "yyyyMMddHHmmss", CultureInfo.InvariantCulture);
 
 
                                                                                 Date = lt.ToShortDateString() + "  " + lt.ToShortTimeString();
@@ -1108,7 +1110,7 @@ namespace MXReport
                                                                                     String Date = xmlNode5L8.Attributes.GetNamedItem("date").Value;
                                                                                     if (Date != "")
                                                                                     {
-                                                                                        DateTime lt = System.DateTime.ParseExact(Date, "yyyyMMddHHmmss", CultureInfo.CurrentCulture);
+                                                                                        DateTime lt = System.DateTime.ParseExact(Date, "yyyyMMddHHmmss", CultureInfo.InvariantCulture);
 
 
                                                                                         Date = lt.ToShortDateString() + "  " + lt.ToShortTimeString();
@@ -1249,7 +1251,7 @@ namespace MXReport
                                                                                             String Date = xmlNode5L9.Attributes.GetNamedItem("date").Value;
                                                                                             if (Date != "")
                                                                                             {
-                                                                                                DateTime lt = System.DateTime.ParseExact(Date, "yyyyMMddHHmmss", CultureInfo.CurrentCulture);
+                                                                                                DateTime lt = System.DateTime.ParseExact(Date, "yyyyMMddHHmmss", CultureInfo.InvariantCulture);
 
 
                                                                                                 Date = lt.ToShortDateString() + "  " + lt.ToShortTimeString();
@@ -1389,7 +1391,7 @@ namespace MXReport
                                                                                                     String Date = xmlNode5L10.Attributes.GetNamedItem("date").Value;
                                                                                                     if (Date != "")
                                                                                                     {
-                                                                                                        DateTime lt = System.DateTime.ParseExact(Date, "yyyyMMddHHmmss", CultureInfo.CurrentCulture);
+                                                                                                        DateTime lt = System.DateTime.ParseExact(Date, "yyyyMMddHHmmss", CultureInfo.InvariantCulture);
 
 
                                                                                                         Date = lt.ToShortDateString() + "  " + lt.ToShortTimeString();
@@ -1517,8 +1519,10 @@ namespace MXReport
                 }
                 oStreamFile.WriteLine("finished create pages");
             }
-            catch
+            catch (Exception e)
             {
+                oStreamFile.WriteLine("create pages error: " + e.Message);
+                filenr = -1;
             }
 
 

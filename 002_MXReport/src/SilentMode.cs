@@ -299,8 +299,8 @@ namespace MXReport
 
         private static string GetDefaultExtension(Application application)
         {
-            double version = Convert.ToDouble(application.Version);
-            if (version >= 120)
+            double version = Convert.ToDouble(application.Version, System.Globalization.CultureInfo.InvariantCulture);
+            if (version >= 12)
                 return (".docx");
             else
                 return (".doc");
@@ -334,8 +334,9 @@ namespace MXReport
             // named in its last argument.
             object mfindText = -1;
             String findDate = System.DateTime.Now.ToShortDateString();
-            // Probe pass: GoTo throws on a missing bookmark. A template lacking any of these nine
-            // is rejected and Word is closed before any text is typed.
+            // Probe pass: GoTo throws on a missing bookmark. A template lacking any of these nine,
+            // or Codings when the export has a code system, is rejected and Word is closed before
+            // any text is typed.
             try
             {
                 wordApplication.Selection.GoTo(mfindText, missing, missing, "Date");
@@ -347,6 +348,8 @@ namespace MXReport
                 wordApplication.Selection.GoTo(mfindText, missing, missing, "DocumentList");
                 wordApplication.Selection.GoTo(mfindText, missing, missing, "Documents");
                 wordApplication.Selection.GoTo(mfindText, missing, missing, "Report");
+                if (xmlDoc.SelectSingleNode("/MAXQDA/CODESYSTEM") != null)
+                    wordApplication.Selection.GoTo(mfindText, missing, missing, "Codings");
 
             }
             catch
@@ -469,8 +472,9 @@ namespace MXReport
             // prefix is empty and the name is relative to the current directory.
             String tempfilepath = xml.Substring(0, xml.Length - (xml.Length - (xml.LastIndexOf("\\") + 1)));
 
-            // Any SaveAs failure moves on to a numbered name: "C:\data\Report.docx", then
-            // "Report1.docx", then "Report2.docx". The loop ends only when a save succeeds.
+            // A SaveAs failure on a name that is taken moves on to a numbered name:
+            // "C:\data\Report.docx", then "Report1.docx", then "Report2.docx". Any other failure
+            // closes Word and ends the run with the error.
             while (!saved)
             {
                 try
@@ -481,6 +485,12 @@ namespace MXReport
                 }
                 catch
                 {
+                    if (!File.Exists(tempfilepath + tempName))
+                    {
+                        wordApplication.Quit();
+                        wordApplication.Dispose();
+                        throw;
+                    }
                     tempName = pathOutput + tempcounter + GetDefaultExtension(wordApplication);
                     tempcounter++;
                 }
