@@ -104,6 +104,8 @@ namespace Tests
             Assert.Equal(lines.Length - 1, repaired.Length);
             var plain = new[] { "Content-Type: text/plain", "", "text" };
             Assert.Same(plain, MhtmlUtils.RepairLines(plain));
+            var base64 = new[] { lines[0], "", "--B", "Content-Type: text/html; charset=\"utf-8\"", "Content-Transfer-Encoding: base64", "", Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("<a href=\"x\">Grüße</a>")), "--B--" };
+            Assert.Equal("<a href=\"\">Grüße</a>", System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(MhtmlUtils.RepairLines(base64)[6])));
         }
 
         [Fact]

@@ -319,8 +319,9 @@ namespace ZenviNix.DocMax.OutlookAddIn
                 return;
             }
 
-            DocumentProfiles = BCMaxConnector.GetDocumentProfiles(CurrentBCMaxDrive);
-            DocumentProfileError = DocumentProfiles == null;
+            var documentProfiles = BCMaxConnector.GetDocumentProfiles(CurrentBCMaxDrive);
+            DocumentProfiles = documentProfiles;
+            DocumentProfileError = documentProfiles == null;
 
             //try set to the saved setting
             SetCurrentDocumentProfileById(Settings.Default.CurrentDocumentProfileId);

@@ -163,6 +163,7 @@ namespace ZenviNix.DocMax.OutlookAddIn
         private readonly IAttachmentSelectionWrapper _attachmentSelectionWrapper;
         private readonly List<IAttachmentWrapper> _attachmentWrapperList;
 
+        private readonly EmailAttachmentOptions _attachmentOptions;
         private bool _processEmail;
         private bool _processAttachments;
 
@@ -175,6 +176,7 @@ namespace ZenviNix.DocMax.OutlookAddIn
             bool addCategory, Func loadMailItem)
         {
             _RequestOptionFlags = TranslateOptions(additionalDetailsRequired, attachmentOptions);
+            _attachmentOptions = attachmentOptions;
             _RequestDriveManagerReference = DocMaxOutlookGlobals.Instance.CurrentBCMaxDrive.ManagerReference;
             _RequestProfileId = DocMaxOutlookGlobals.Instance.CurrentDocumentProfile?.Id ?? 0;
 
@@ -283,7 +285,7 @@ namespace ZenviNix.DocMax.OutlookAddIn
 
         private void AddCategory()
         {
-            var emailAttachmentOptions = Settings.Default.EmailAttachmentOptions;
+            var emailAttachmentOptions = _attachmentOptions;
             var addCategoryToEmailIfAdded = Settings.Default.AddCategoryToEmailsAdded;
             var addCategoryToEmailForAttachmentIfAdded = Settings.Default.AddCategoryToEmailsForAttachmentsAdded;
             if (_attachmentsOnly)

@@ -644,8 +644,6 @@ namespace ZenviNix.DocMax.OutlookAddIn
 				DocMaxOutlookGlobals.Instance.CurrentDocumentProfileUpdated += DocMaxOutlookGlobals_CurrentDocumentProfileUpdated_Classic;
 			    DocMaxOutlookGlobals.Instance.AddEmailOptionsUpdated += DocMaxOutlookGlobals_AddEmailOptionsUpdated_Classic;
 
-		        explorer.CommandBars.OnUpdateEvent += () => ApplicationCommandBars_OnUpdate(explorer);
-
 		        _ControlManager = new ControlReferenceManager();
 
 				_ControlManager.RegisterButtonEventHandler(ButtonReferenceType.NoDrivesFoundLabel, null);
@@ -665,6 +663,7 @@ namespace ZenviNix.DocMax.OutlookAddIn
 		        _Initialized = true;
 		        }
 
+		    explorer.CommandBars.OnUpdateEvent += () => ApplicationCommandBars_OnUpdate(explorer);
             _ControlManager.RegisterExplorer(explorer);
             }
 
@@ -1340,8 +1339,9 @@ namespace ZenviNix.DocMax.OutlookAddIn
 				mailItemWrapper.ClearCustomProperties();
 				}
 			
-			// Store the option perssit the add in, will then add the email when the item is added to the sent folder
-			_SendMailOptionLookup.Add(mailItemWrapper.MailItem.ConversationIndex, sendOption);
+			// Store the option perssit the add in, will then add the email when the item is added to the sent folder; a send again replaces it
+			_SendMailOptionLookup[mailItemWrapper.MailItem.ConversationIndex] = sendOption;
+			mailItemWrapper.Dispose();
 		    }
 
 		private void SentFolder_ItemAddEvent(COMObject Item)
@@ -2244,9 +2244,11 @@ namespace ZenviNix.DocMax.OutlookAddIn
 	    private Bitmap GetBitmapEmbeddedResource(string resourceFileName)
 	        {
             Assembly myAssembly = typeof(DocMaxOutlookGlobals).Assembly;
+            // The bitmap is copied, as one read from a stream needs the stream for its lifetime
             using (Stream myStream = myAssembly.GetManifestResourceStream("ZenviNix.OutlookAddin.ZenviNixAddIn.Resources." + resourceFileName))
+            using (Image image = Bitmap.FromStream(myStream))
                 {
-	            return (Bitmap)Bitmap.FromStream(myStream);
+	            return new Bitmap(image);
                 }
 	        }
 

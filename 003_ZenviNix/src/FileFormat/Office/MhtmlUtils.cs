@@ -47,10 +47,11 @@ namespace ZenviNix.FileFormat.Office
 
                 startIndex = endIndex;
 
-                var tempContentType = GetSetting(mhtmlLines, "Content-Type:", bsi);
+                var partLines = mhtmlLines.Take(endIndex).ToArray();
+                var tempContentType = GetSetting(partLines, "Content-Type:", bsi);
                 bool isHtml = tempContentType.StartsWith("text/html", StringComparison.OrdinalIgnoreCase);
-                bool isQuotedPrintable = GetSetting(mhtmlLines, "Content-Transfer-Encoding:", bsi).StartsWith("quoted-printable", StringComparison.OrdinalIgnoreCase);
-                bool isBase64Encoded = GetSetting(mhtmlLines, "Content-Transfer-Encoding:", bsi).StartsWith("base64", StringComparison.OrdinalIgnoreCase);
+                bool isQuotedPrintable = GetSetting(partLines, "Content-Transfer-Encoding:", bsi).StartsWith("quoted-printable", StringComparison.OrdinalIgnoreCase);
+                bool isBase64Encoded = GetSetting(partLines, "Content-Transfer-Encoding:", bsi).StartsWith("base64", StringComparison.OrdinalIgnoreCase);
 
                 if (isHtml)
                 {
@@ -118,9 +119,11 @@ namespace ZenviNix.FileFormat.Office
                         var linesToCombine = mhtmlLines.Skip(bsi).Take(endIndex - bsi);
                         var encodedLine = string.Join("", linesToCombine);
 
-                        //convert from base64 to text
+                        //convert from base64 to text in the part's charset
+                        var charset = Regex.Match(tempContentType, "charset=\"?([^\";]+)", RegexOptions.IgnoreCase).Groups[1].Value;
+                        var encoding = charset == "" ? Encoding.UTF8 : Encoding.GetEncoding(charset);
                         var bytes = Convert.FromBase64String(encodedLine);
-                        var encodedHtml = Encoding.Unicode.GetString(bytes);
+                        var encodedHtml = encoding.GetString(bytes);
 
                         //remove cr and lf - this is just to get correct line count
                         //They will be added back when binding to browser
@@ -130,7 +133,7 @@ namespace ZenviNix.FileFormat.Office
                         encodedHtml = RemoveHrefUrls(encodedHtml);
 
                         //convert back to base64
-                        bytes = Encoding.Unicode.GetBytes(encodedHtml);
+                        bytes = encoding.GetBytes(encodedHtml);
                         encodedHtml = Convert.ToBase64String(bytes);
 
                         //add the html back into the file lines
@@ -367,9 +370,19 @@ namespace ZenviNix.FileFormat.Office
 
             public WebRequest Request { get; set; }
 
+            /// <summary>
+            /// An aborted request may call back after the waiter has disposed this, so the signal
+            /// is only given while the event is still there.
+            /// </summary>
             public void Done()
             {
-                _AllDone.Set();
+                lock (this)
+                {
+                    if (!disposedValue)
+                    {
+                        _AllDone.Set();
+                    }
+                }
             }
 
             public bool Wait(int maximumMillisecondsToWait)
@@ -392,7 +405,10 @@ namespace ZenviNix.FileFormat.Office
 
             public void Dispose()
             {
-                Dispose(true);
+                lock (this)
+                {
+                    Dispose(true);
+                }
             }
         }
     }

@@ -68,7 +68,18 @@ namespace ZenviNix.DocMax.OutlookAddIn.Wrappers
         /// </summary>
         private void explorer_SelectionChange()
         {
-            // Invalidate previous data
+            // Release and invalidate previous data
+            if (this._SelectedMailItems != null)
+            {
+                foreach (IMailItemWrapper mailItemWrapper in this._SelectedMailItems)
+                {
+                    mailItemWrapper.Dispose();
+                }
+            }
+            if (null != this._Selection)
+            {
+                ThisAddIn.ReleaseComObject(this._Selection);
+            }
             this._Selection = null;
             this._SelectedMailItems = null;
 
@@ -130,7 +141,13 @@ namespace ZenviNix.DocMax.OutlookAddIn.Wrappers
         {
             get
             {
-                return this.Explorer.ActiveInlineResponse != null;
+                object activeInlineResponse = this.Explorer.ActiveInlineResponse;
+                if (activeInlineResponse == null)
+                {
+                    return false;
+                }
+                ThisAddIn.ReleaseComObject(activeInlineResponse);
+                return true;
             }
         }
 

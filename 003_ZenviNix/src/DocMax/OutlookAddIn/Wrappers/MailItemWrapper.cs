@@ -449,6 +449,10 @@ namespace ZenviNix.DocMax.OutlookAddIn.Wrappers
                         {
                             this._Attachments.Add(attachmentWrapper);
                         }
+                        else
+                        {
+                            attachmentWrapper.Dispose();
+                        }
                         attachmentWrapper = null;
                     }
                     attachments = null;

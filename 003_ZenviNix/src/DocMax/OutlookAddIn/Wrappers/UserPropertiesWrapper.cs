@@ -96,9 +96,9 @@ namespace ZenviNix.DocMax.OutlookAddIn.Wrappers
 
         private UserPropertyWrapper AddUserProperty(string propertyName)
         {
-            // The property is created as olCombination, and passing false keeps it off the
-            // folder's fields.
-            UserProperty newUserProperty = this.UserProperties.Add(propertyName, OlUserPropertyType.olCombination, false, Type.Missing);
+            // The property is created as olText, and passing false keeps it off the folder's
+            // fields.
+            UserProperty newUserProperty = this.UserProperties.Add(propertyName, OlUserPropertyType.olText, false, Type.Missing);
 
             return new UserPropertyWrapper(newUserProperty);
         }
