@@ -49,6 +49,7 @@ namespace MxConv
             }
             else
             {
+                Application oApplication = null;
                 try
                 {
                     oStreamFile.WriteLine("Registry Key found");
@@ -58,7 +59,7 @@ namespace MxConv
                     Object Nothing = System.Reflection.Missing.Value;
                     Object unknownFalse = false;
                     oStreamFile.WriteLine("Start Create Word Application");
-                    Application oApplication = new Application();
+                    oApplication = new Application();
                     oStreamFile.WriteLine("Finish Create Word Application");
 
                     // Suppressing alerts keeps Word from stopping on a dialog that nobody would
@@ -130,6 +131,18 @@ namespace MxConv
                 {
                     writeStatus(filenameStatus, 14);
                     oStreamFile.WriteLine("Error in conversation");
+                    // Word may already be created; it is quit if it still answers and disposed.
+                    if (oApplication != null)
+                    {
+                        try
+                        {
+                            oApplication.Quit(NetOffice.WordApi.Enums.WdSaveOptions.wdDoNotSaveChanges);
+                        }
+                        catch
+                        {
+                        }
+                        oApplication.Dispose();
+                    }
                 }
 
             }
@@ -175,7 +188,7 @@ namespace MxConv
         private void SytemInfo(StreamWriter oStreamFile)
         {
             //Date and Time
-            String str = "Date/Time: " + System.DateTime.Now.ToString("yyyy.MM.dd hh:mm:ss");
+            String str = "Date/Time: " + System.DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss");
             oStreamFile.WriteLine(str);
 
             //.Net Framework Information
@@ -207,6 +220,11 @@ namespace MxConv
             catch
             {
                 // error
+            }
+
+            if (appPathRegistryKey != null)
+            {
+                appPathRegistryKey.Close();
             }
 
             appPathRegistryKey = Registry.LocalMachine; //HKEY_LOCAL_MACHINE
