@@ -47,11 +47,10 @@ namespace ZenviNix.FileFormat.Office
 
                 startIndex = endIndex;
 
-                var partLines = mhtmlLines.Take(endIndex).ToArray();
-                var tempContentType = GetSetting(partLines, "Content-Type:", bsi);
+                var tempContentType = GetSetting(mhtmlLines, "Content-Type:", bsi, endIndex);
                 bool isHtml = tempContentType.StartsWith("text/html", StringComparison.OrdinalIgnoreCase);
-                bool isQuotedPrintable = GetSetting(partLines, "Content-Transfer-Encoding:", bsi).StartsWith("quoted-printable", StringComparison.OrdinalIgnoreCase);
-                bool isBase64Encoded = GetSetting(partLines, "Content-Transfer-Encoding:", bsi).StartsWith("base64", StringComparison.OrdinalIgnoreCase);
+                bool isQuotedPrintable = GetSetting(mhtmlLines, "Content-Transfer-Encoding:", bsi, endIndex).StartsWith("quoted-printable", StringComparison.OrdinalIgnoreCase);
+                bool isBase64Encoded = GetSetting(mhtmlLines, "Content-Transfer-Encoding:", bsi, endIndex).StartsWith("base64", StringComparison.OrdinalIgnoreCase);
 
                 if (isHtml)
                 {
@@ -195,11 +194,15 @@ namespace ZenviNix.FileFormat.Office
             return result;
         }
 
-        private static string GetSetting(string[] lines, string key, int startIndex)
+        /// <summary>
+        /// The setting is looked for from <paramref name="startIndex"/> up to, not including,
+        /// <paramref name="endIndex"/>, or to the last line when endIndex is negative.
+        /// </summary>
+        private static string GetSetting(string[] lines, string key, int startIndex, int endIndex = -1)
         {
             while (startIndex >= 0)
             {
-                startIndex = FindLine(lines, key, startIndex);
+                startIndex = FindLine(lines, key, startIndex, endIndex);
                 if (startIndex < 0)
                 {
                     break;
@@ -211,9 +214,9 @@ namespace ZenviNix.FileFormat.Office
             return string.Empty;
         }
 
-        private static int FindLine(string[] lines, string key, int startIndex)
+        private static int FindLine(string[] lines, string key, int startIndex, int endIndex = -1)
         {
-            for (int tempIndex = startIndex; tempIndex < lines.Length; tempIndex++)
+            for (int tempIndex = startIndex; tempIndex < (endIndex < 0 ? lines.Length : endIndex); tempIndex++)
             {
                 if (lines[tempIndex].StartsWith(key, StringComparison.OrdinalIgnoreCase))
                 {
