@@ -163,7 +163,6 @@ namespace ZenviNix.DocMax.OutlookAddIn
         private readonly IAttachmentSelectionWrapper _attachmentSelectionWrapper;
         private readonly List<IAttachmentWrapper> _attachmentWrapperList;
 
-        private readonly EmailAttachmentOptions _attachmentOptions;
         private bool _processEmail;
         private bool _processAttachments;
 
@@ -176,7 +175,6 @@ namespace ZenviNix.DocMax.OutlookAddIn
             bool addCategory, Func loadMailItem)
         {
             _RequestOptionFlags = TranslateOptions(additionalDetailsRequired, attachmentOptions);
-            _attachmentOptions = attachmentOptions;
             _RequestDriveManagerReference = DocMaxOutlookGlobals.Instance.CurrentBCMaxDrive.ManagerReference;
             _RequestProfileId = DocMaxOutlookGlobals.Instance.CurrentDocumentProfile?.Id ?? 0;
 
@@ -285,13 +283,11 @@ namespace ZenviNix.DocMax.OutlookAddIn
 
         private void AddCategory()
         {
-            var emailAttachmentOptions = _attachmentOptions;
             var addCategoryToEmailIfAdded = Settings.Default.AddCategoryToEmailsAdded;
             var addCategoryToEmailForAttachmentIfAdded = Settings.Default.AddCategoryToEmailsForAttachmentsAdded;
             if (_attachmentsOnly)
             {
-                if (addCategoryToEmailForAttachmentIfAdded &&
-                    emailAttachmentOptions.HasFlag(EmailAttachmentOptions.AddAttachments))
+                if (addCategoryToEmailForAttachmentIfAdded && _processAttachments)
                 {
                     AddCategoryToMailItem(_attachmentSelectionWrapper.MailItemWrapper, AttachmentAddedToDocMaxCategoryName);
                 }
@@ -301,12 +297,11 @@ namespace ZenviNix.DocMax.OutlookAddIn
                 foreach (var mailItem in _mailItemWrapperList)
                 {
                     var hasAttachments = mailItem.Attachments.Any();
-                    if (addCategoryToEmailIfAdded && emailAttachmentOptions.HasFlag(EmailAttachmentOptions.AddEmail))
+                    if (addCategoryToEmailIfAdded && _processEmail)
                     {
                         AddCategoryToMailItem(mailItem, EmailAddedToDocMaxCategoryName);
                     }
-                    if (addCategoryToEmailForAttachmentIfAdded &&
-                        emailAttachmentOptions.HasFlag(EmailAttachmentOptions.AddAttachments) && hasAttachments)
+                    if (addCategoryToEmailForAttachmentIfAdded && _processAttachments && hasAttachments)
                     {
                         AddCategoryToMailItem(mailItem, AttachmentAddedToDocMaxCategoryName);
                     }
