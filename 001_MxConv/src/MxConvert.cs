@@ -2,7 +2,7 @@ using System;
 
 using System.IO;
 
-using Microsoft.Win32; //executiion time library, to analyse registry
+using Microsoft.Win32; //execution time library, to analyse registry
 
 using NetOffice.WordApi;
 
@@ -31,7 +31,7 @@ namespace MxConv
         {
             //flush after write
             oStreamFile.AutoFlush = true;
-            SytemInfo(oStreamFile);
+            SystemInfo(oStreamFile);
             oStreamFile.WriteLine("");
 
             oStreamFile.WriteLine("Start Converter");
@@ -40,7 +40,7 @@ namespace MxConv
             oStreamFile.WriteLine("Get Registry Key");
 
             // Only the registered ProgID is checked here; the install path and version found by
-            // SytemInfo do not affect this decision.
+            // SystemInfo do not affect this decision.
             if (oRegistryKeyWord.OpenSubKey("Word.Application") == null)
             {
                 oStreamFile.WriteLine("No Registry Key found");
@@ -185,11 +185,10 @@ namespace MxConv
         /// Writes the diagnostic header to the log: the local time, the .NET Framework entries, and
         /// the Word version.
         /// </summary>
-        private void SytemInfo(StreamWriter oStreamFile)
+        private void SystemInfo(StreamWriter oStreamFile)
         {
             //Date and Time
-            String str = "Date/Time: " + System.DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss");
-            oStreamFile.WriteLine(str);
+            oStreamFile.WriteLine("Date/Time: " + System.DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss"));
 
             //.Net Framework Information
             String sNetFrameworkRoot = @"SOFTWARE\Microsoft\NET Framework Setup\NDP";
@@ -199,7 +198,7 @@ namespace MxConv
             // The loop starts at index 1, so the first subkey name is not logged.
             for (int i = 1; i <= asNetFrameworkVer.Length - 1; i++)
             {
-                oStreamFile.WriteLine("Microsoft .NET Framework " + asNetFrameworkVer[i].ToString() + "  SP" + oRegistry_NetFrameworkRoot.OpenSubKey(asNetFrameworkVer[i]).GetValue("SP"));
+                oStreamFile.WriteLine("Microsoft .NET Framework " + asNetFrameworkVer[i] + "  SP" + oRegistry_NetFrameworkRoot.OpenSubKey(asNetFrameworkVer[i]).GetValue("SP"));
             };
 
             //Find Microsoft Word installation
@@ -323,11 +322,10 @@ namespace MxConv
             {
                 string oStrUnInstallKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall";
                 RegistryKey oRegistryRootLM = Registry.LocalMachine;
-                RegistryKey oRegistryKeyLM = Registry.LocalMachine;
 
                 foreach (string sSubKeyName in oRegistryRootLM.OpenSubKey(oStrUnInstallKey).GetSubKeyNames())
                 {
-                    object displayName = oRegistryKeyLM.OpenSubKey(oStrUnInstallKey + "\\" + sSubKeyName).GetValue("DisplayName");
+                    object displayName = oRegistryRootLM.OpenSubKey(oStrUnInstallKey + "\\" + sSubKeyName).GetValue("DisplayName");
 
                     if ((displayName != null) && (displayName.ToString().ToLower().Contains(ProgramName.ToLower())))
                     {
