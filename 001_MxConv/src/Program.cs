@@ -10,10 +10,10 @@ namespace MxConv
             try
             {
                 // This must match the path used by the MxConvert field initializer.
-                string logFp = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\MAXQDA11\\DocConverterLog.txt";
+                string logFilePath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\MAXQDA11\\DocConverterLog.txt";
                 // The old log is deleted before MxConvert is constructed, because its field
                 // initializer opens the log file.
-                File.Delete(logFp);
+                File.Delete(logFilePath);
 
                 MxConvert oMxConvert = new MxConvert();
                 // Expects the input file, the output RTF path and the status file path, in that
