@@ -18,19 +18,16 @@ namespace MXReport {
 			oStreamFile.WriteLine("Rep start");
 	        String quotes = "";
 	        Object missing = Missing.Value;
-	        Object count = -1;
-	        Object[] para = new Object[1];
-	        para[0] = 12;
+	        Object goToBookmark = -1;
 
 	        Object template = pfadXML + "dot\\doc.dot";
-	        Object filename;
-	        int staticI = 1;
-	        Object Visible = false;
+	        int filenr = 1;
+	        Object addToRecentFiles = false;
 			
 			oStreamFile.WriteLine("Create Word Application");
 			NetOffice.WordApi.Application oWord = new NetOffice.WordApi.Application();
-			((NetOffice.WordApi._Application)oWord).DisplayAlerts = WdAlertLevel.wdAlertsNone;
-			((NetOffice.WordApi._Application)oWord).CheckLanguage = false;
+			oWord.DisplayAlerts = WdAlertLevel.wdAlertsNone;
+			oWord.CheckLanguage = false;
 			oStreamFile.WriteLine("Create Word Application ok");			
 			
 	        if (System.IO.Directory.Exists(pfadXML)) 
@@ -66,11 +63,10 @@ namespace MXReport {
 			oStreamFile.WriteLine("Create Word document");
 	        Document oDoc = null;
 
-	        string path = pathTemplate;
 	        PermissionSet ps = new PermissionSet(PermissionState.None);
 			
-			FileIOPermission r = new FileIOPermission(FileIOPermissionAccess.Write, path);
-	        ps.AddPermission(r);
+			FileIOPermission writePermission = new FileIOPermission(FileIOPermissionAccess.Write, pathTemplate);
+	        ps.AddPermission(writePermission);
 			
 	        if (ps.IsSubsetOf(AppDomain.CurrentDomain.PermissionSet)) {
 				try {
@@ -103,70 +99,70 @@ namespace MXReport {
 
 			try
 			{
-				oWord.Selection.Range.GoTo(count, missing, missing, "Date").Delete();
+				oWord.Selection.Range.GoTo(goToBookmark, missing, missing, "Date").Delete();
 			}
 			catch
 			{}	
 			
 			try
 			{
-				oWord.Selection.Range.GoTo(count, missing, missing, "Title").Delete();
+				oWord.Selection.Range.GoTo(goToBookmark, missing, missing, "Title").Delete();
 			}
 			catch
 			{}	
 			
 			try
 			{
-				oWord.Selection.Range.GoTo(count, missing, missing, "Subtitle").Delete();
+				oWord.Selection.Range.GoTo(goToBookmark, missing, missing, "Subtitle").Delete();
 			}
 			catch
 			{}	
 			
 			try
 			{
-				oWord.Selection.Range.GoTo(count, missing, missing, "Image1").Delete();
+				oWord.Selection.Range.GoTo(goToBookmark, missing, missing, "Image1").Delete();
 			}
 			catch
 			{}	
 			
 			try
 			{
-				oWord.Selection.Range.GoTo(count, missing, missing, "Image2").Delete();
+				oWord.Selection.Range.GoTo(goToBookmark, missing, missing, "Image2").Delete();
 			}
 			catch
 			{}	
 			
 			try
 			{
-				oWord.Selection.Range.GoTo(count, missing, missing, "ContentTable").Delete();
+				oWord.Selection.Range.GoTo(goToBookmark, missing, missing, "ContentTable").Delete();
 			}
 			catch
 			{}	
 			
 			try
 			{
-				oWord.Selection.Range.GoTo(count, missing, missing, "DocumentList").Delete();
+				oWord.Selection.Range.GoTo(goToBookmark, missing, missing, "DocumentList").Delete();
 			}
 			catch
 			{}	
 			
 			try
 			{
-				oWord.Selection.Range.GoTo(count, missing, missing, "Documents").Delete();
+				oWord.Selection.Range.GoTo(goToBookmark, missing, missing, "Documents").Delete();
 			}
 			catch
 			{}	
 			
 			try
 			{
-				oWord.Selection.Range.GoTo(count, missing, missing, "Table").Delete();
+				oWord.Selection.Range.GoTo(goToBookmark, missing, missing, "Table").Delete();
 			}
 			catch
 			{}	
 
 			try
 			{
-				oWord.Selection.Range.GoTo(count, missing, missing, "Codings").Delete();
+				oWord.Selection.Range.GoTo(goToBookmark, missing, missing, "Codings").Delete();
 			}
 			catch
 			{}	
@@ -178,13 +174,12 @@ namespace MXReport {
 
 	        int pages = oDoc.ComputeStatistics(WdStatistic.wdStatisticPages, missing);
 	        for (int i = 0; i < pages; i++) {
-	            oWord.Selection.Range.GoTo(count, missing, missing, @"\Page").Delete();
+	            oWord.Selection.Range.GoTo(goToBookmark, missing, missing, @"\Page").Delete();
 	        }
 	        
 
-			filename = template;
 			oStreamFile.WriteLine("saving new template path");
-			oDoc.SaveAs(filename, missing, missing, missing, Visible, missing, missing, missing, missing, missing, missing, missing, missing, missing, missing, missing);
+			oDoc.SaveAs(template, missing, missing, missing, addToRecentFiles, missing, missing, missing, missing, missing, missing, missing, missing, missing, missing, missing);
 			oStreamFile.WriteLine("saving new template path ok");
 
 	        try {
@@ -235,7 +230,7 @@ namespace MXReport {
 					
 					if (System.Convert.ToInt32(Node.Attributes["id"].Value) > 900000000) {
 						oWord.Selection.Range.Style = "MQ_Header1";
-						String path1 = xml.Substring(0, xml.Length - (xml.Length - ( xml.LastIndexOf(@"\") + 1) ) ) + "Img\\emocodes\\" + Node.Attributes["id"].Value + ".png";
+						String path1 = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + "Img\\emocodes\\" + Node.Attributes["id"].Value + ".png";
 						if (File.Exists(path1)) {
 							oWord.Selection.InlineShapes.AddPicture(path1, false, true);
 						}
@@ -310,7 +305,7 @@ namespace MXReport {
 
 											if(sample.Attributes["type"].Value == "0")
 											{
-												String path1 = xml.Substring(0, xml.Length - (xml.Length - ( xml.LastIndexOf(@"\") + 1) ) ) + sample.InnerText.Substring(2);
+												String path1 = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + sample.InnerText.Substring(2);
 												if (File.Exists(path1)) {
 													oWord.Selection.Range.Style = "MQ_Numbering";
 													oWord.Selection.TypeText(ii0 + ".   ");
@@ -351,7 +346,7 @@ namespace MXReport {
 							
 							if (System.Convert.ToInt32(node.Attributes["id"].Value) > 900000000) {
 								oWord.Selection.Range.Style = "MQ_Header2";
-								String path1 = xml.Substring(0, xml.Length - (xml.Length - ( xml.LastIndexOf(@"\") + 1) ) ) + "Img\\emocodes\\" + node.Attributes["id"].Value + ".png";
+								String path1 = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + "Img\\emocodes\\" + node.Attributes["id"].Value + ".png";
 								if (File.Exists(path1)) {
 									oWord.Selection.InlineShapes.AddPicture(path1, false, true);
 								}
@@ -425,7 +420,7 @@ namespace MXReport {
 
 													if(sample.Attributes["type"].Value == "0")
 													{
-														String path1 = xml.Substring(0, xml.Length - (xml.Length - ( xml.LastIndexOf(@"\") + 1) ) ) + sample.InnerText.Substring(2);
+														String path1 = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + sample.InnerText.Substring(2);
 														if (File.Exists(path1)) {
 															oWord.Selection.Range.Style = "MQ_Numbering";
 															oWord.Selection.TypeText(ii + ".   ");
@@ -466,7 +461,7 @@ namespace MXReport {
 									
 									if (System.Convert.ToInt32(codings.Attributes["id"].Value) > 900000000) {
 										oWord.Selection.Range.Style = "MQ_Header3";
-										String path1 = xml.Substring(0, xml.Length - (xml.Length - ( xml.LastIndexOf(@"\") + 1) ) ) + "Img\\emocodes\\" + codings.Attributes["id"].Value + ".png";
+										String path1 = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + "Img\\emocodes\\" + codings.Attributes["id"].Value + ".png";
 										if (File.Exists(path1)) {
 											oWord.Selection.InlineShapes.AddPicture(path1, false, true);
 										}
@@ -538,7 +533,7 @@ namespace MXReport {
 
 															if(sample.Attributes["type"].Value == "0")
 															{
-																String path1 = xml.Substring(0, xml.Length - (xml.Length - ( xml.LastIndexOf(@"\") + 1) ) ) + sample.InnerText.Substring(2);
+																String path1 = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + sample.InnerText.Substring(2);
 																if (File.Exists(path1)) {
 																	oWord.Selection.Range.Style = "MQ_Numbering";
 																	oWord.Selection.TypeText(ii1 + ".   ");
@@ -579,7 +574,7 @@ namespace MXReport {
 											
 											if (System.Convert.ToInt32(codings1.Attributes["id"].Value) > 900000000) {
 												oWord.Selection.Range.Style = "MQ_Header4";
-												String path1 = xml.Substring(0, xml.Length - (xml.Length - ( xml.LastIndexOf(@"\") + 1) ) ) + "Img\\emocodes\\" + codings1.Attributes["id"].Value + ".png";
+												String path1 = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + "Img\\emocodes\\" + codings1.Attributes["id"].Value + ".png";
 												if (File.Exists(path1)) {
 													oWord.Selection.InlineShapes.AddPicture(path1, false, true);
 												}
@@ -651,7 +646,7 @@ namespace MXReport {
 
 																	if(sample.Attributes["type"].Value == "0")
 																	{
-																		String path1 = xml.Substring(0, xml.Length - (xml.Length - ( xml.LastIndexOf(@"\") + 1) ) ) + sample.InnerText.Substring(2);
+																		String path1 = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + sample.InnerText.Substring(2);
 																		if (File.Exists(path1)) {
 																			oWord.Selection.Range.Style = "MQ_Numbering";
 																			oWord.Selection.TypeText(ii2 + ".   ");
@@ -692,7 +687,7 @@ namespace MXReport {
 													
 													if (System.Convert.ToInt32(codings2.Attributes["id"].Value) > 900000000) {
 														oWord.Selection.Range.Style = "MQ_Header5";
-														String path1 = xml.Substring(0, xml.Length - (xml.Length - ( xml.LastIndexOf(@"\") + 1) ) ) + "Img\\emocodes\\" + codings2.Attributes["id"].Value + ".png";
+														String path1 = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + "Img\\emocodes\\" + codings2.Attributes["id"].Value + ".png";
 														if (File.Exists(path1)) {
 															oWord.Selection.InlineShapes.AddPicture(path1, false, true);
 														}
@@ -764,7 +759,7 @@ namespace MXReport {
 
 																			if(sample.Attributes["type"].Value == "0")
 																			{
-																				String path1 = xml.Substring(0, xml.Length - (xml.Length - ( xml.LastIndexOf(@"\") + 1) ) ) + sample.InnerText.Substring(2);
+																				String path1 = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + sample.InnerText.Substring(2);
 																				if (File.Exists(path1)) {
 																					oWord.Selection.Range.Style = "MQ_Numbering";
 																					oWord.Selection.TypeText(ii3 + ".   ");
@@ -805,7 +800,7 @@ namespace MXReport {
 															
 															if (System.Convert.ToInt32(codings3.Attributes["id"].Value) > 900000000) {
 																oWord.Selection.Range.Style = "MQ_Header6";
-																String path1 = xml.Substring(0, xml.Length - (xml.Length - ( xml.LastIndexOf(@"\") + 1) ) ) + "Img\\emocodes\\" + codings3.Attributes["id"].Value + ".png";
+																String path1 = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + "Img\\emocodes\\" + codings3.Attributes["id"].Value + ".png";
 																if (File.Exists(path1)) {
 																	oWord.Selection.InlineShapes.AddPicture(path1, false, true);
 																}
@@ -877,7 +872,7 @@ namespace MXReport {
 
 																					if(sample.Attributes["type"].Value == "0")
 																					{
-																						String path1 = xml.Substring(0, xml.Length - (xml.Length - ( xml.LastIndexOf(@"\") + 1) ) ) + sample.InnerText.Substring(2);
+																						String path1 = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + sample.InnerText.Substring(2);
 																						if (File.Exists(path1)) {
 																							oWord.Selection.Range.Style = "MQ_Numbering";
 																							oWord.Selection.TypeText(ii4 + ".   ");
@@ -918,7 +913,7 @@ namespace MXReport {
 																	
 																	if (System.Convert.ToInt32(codings4.Attributes["id"].Value) > 900000000) {
 																		oWord.Selection.Range.Style = "MQ_Header7";
-																		String path1 = xml.Substring(0, xml.Length - (xml.Length - ( xml.LastIndexOf(@"\") + 1) ) ) + "Img\\emocodes\\" + codings4.Attributes["id"].Value + ".png";
+																		String path1 = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + "Img\\emocodes\\" + codings4.Attributes["id"].Value + ".png";
 																		if (File.Exists(path1)) {
 																			oWord.Selection.InlineShapes.AddPicture(path1, false, true);
 																		}
@@ -990,7 +985,7 @@ namespace MXReport {
 
 																							if(sample.Attributes["type"].Value == "0")
 																							{
-																								String path1 = xml.Substring(0, xml.Length - (xml.Length - ( xml.LastIndexOf(@"\") + 1) ) ) + sample.InnerText.Substring(2);
+																								String path1 = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + sample.InnerText.Substring(2);
 																								if (File.Exists(path1)) {
 																									oWord.Selection.Range.Style = "MQ_Numbering";
 																									oWord.Selection.TypeText(ii5 + ".   ");
@@ -1031,7 +1026,7 @@ namespace MXReport {
 																			
 																			if (System.Convert.ToInt32(codings5.Attributes["id"].Value) > 900000000) {
 																				oWord.Selection.Range.Style = "MQ_Header8";
-																				String path1 = xml.Substring(0, xml.Length - (xml.Length - ( xml.LastIndexOf(@"\") + 1) ) ) + "Img\\emocodes\\" + codings5.Attributes["id"].Value + ".png";
+																				String path1 = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + "Img\\emocodes\\" + codings5.Attributes["id"].Value + ".png";
 																				if (File.Exists(path1)) {
 																					oWord.Selection.InlineShapes.AddPicture(path1, false, true);
 																				}
@@ -1103,7 +1098,7 @@ namespace MXReport {
 
 																									if(sample.Attributes["type"].Value == "0")
 																									{
-																										String path1 = xml.Substring(0, xml.Length - (xml.Length - ( xml.LastIndexOf(@"\") + 1) ) ) + sample.InnerText.Substring(2);
+																										String path1 = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + sample.InnerText.Substring(2);
 																										if (File.Exists(path1)) {
 																											oWord.Selection.Range.Style = "MQ_Numbering";
 																											oWord.Selection.TypeText(ii6 + ".   ");
@@ -1144,7 +1139,7 @@ namespace MXReport {
 																					
 																					if (System.Convert.ToInt32(codings6.Attributes["id"].Value) > 900000000) {
 																						oWord.Selection.Range.Style = "MQ_Header9";
-																						String path1 = xml.Substring(0, xml.Length - (xml.Length - ( xml.LastIndexOf(@"\") + 1) ) ) + "Img\\emocodes\\" + codings6.Attributes["id"].Value + ".png";
+																						String path1 = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + "Img\\emocodes\\" + codings6.Attributes["id"].Value + ".png";
 																						if (File.Exists(path1)) {
 																							oWord.Selection.InlineShapes.AddPicture(path1, false, true);
 																						}
@@ -1216,7 +1211,7 @@ namespace MXReport {
 
 																											if(sample.Attributes["type"].Value == "0")
 																											{
-																												String path1 = xml.Substring(0, xml.Length - (xml.Length - ( xml.LastIndexOf(@"\") + 1) ) ) + sample.InnerText.Substring(2);
+																												String path1 = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + sample.InnerText.Substring(2);
 																												if (File.Exists(path1)) {
 																													oWord.Selection.Range.Style = "MQ_Numbering";
 																													oWord.Selection.TypeText(ii7 + ".   ");
@@ -1272,13 +1267,12 @@ namespace MXReport {
 					
 					
 					//SaveAsWord Start
-					String path12 = ""+pfadXML+"doc"+staticI+".doc";
-					object filenameReport = path12;
+					String path12 = pfadXML + "doc" + filenr + ".doc";
 					object fileFormat = WdSaveFormat.wdFormatDocument;
 					oStreamFile.WriteLine("saving CodePage: "+path12);
-					oDocCode.SaveAs(filenameReport, fileFormat, missing, missing, Visible, missing, missing, missing, missing, missing, missing, missing, missing, missing, missing, missing);
+					oDocCode.SaveAs(path12, fileFormat, missing, missing, addToRecentFiles, missing, missing, missing, missing, missing, missing, missing, missing, missing, missing, missing);
 					
-					staticI++;
+					filenr++;
 					oDocCode.Close();
 					oDocCode = null;
 					System.GC.Collect();
@@ -1290,7 +1284,7 @@ namespace MXReport {
 
 	        }catch (Exception e) {
 				oStreamFile.WriteLine("create pages error: " + e.Message);
-				staticI = -1;
+				filenr = -1;
 	        }
 
 	        oWord.Quit(WdSaveOptions.wdDoNotSaveChanges);
@@ -1299,7 +1293,7 @@ namespace MXReport {
 			
 			oStreamFile.WriteLine("Rep finish");
 			oStreamFile.WriteLine("");
-	        return staticI;
+	        return filenr;
 		}
 	}
 }

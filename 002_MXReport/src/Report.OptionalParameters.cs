@@ -9,7 +9,7 @@ namespace MXReport
 {
     partial class Report
     {
-        private string Source(XmlDocument xmlDoc, string nummer)
+        private string DocumentName(XmlDocument xmlDoc, string nummer)
         {
             string name = "";
 
@@ -30,13 +30,13 @@ namespace MXReport
              return name;
         }
 
-        private string optionalParameter(XmlDocument xmlDoc,string date, string docID,string pos1,string pos2,string author,string weight,bool documentBool,bool source,bool timestamp,bool wightscore,bool authorbool,bool variables,List<string> list)
+        private string optionalParameter(XmlDocument xmlDoc,string date, string docID,string pos1,string pos2,string author,string weight,bool documentBool,bool source,bool timestamp,bool weightscore,bool authorbool,bool variables,List<string> list)
         {
             XmlNode eleStrings = xmlDoc.SelectSingleNode("/MAXQDA/STRINGS");
 
             XmlNode nodedocuments, eledocument;
 
-            bool docuColumn;
+            bool firstEntry;
 
             string optional = "";
             string paragraph = "Paragraph";
@@ -126,20 +126,20 @@ namespace MXReport
                 }
             }
 
-            docuColumn = true;
+            firstEntry = true;
             optional = "[";
 
             if (documentBool)
             {
-                    optional += Source(xmlDoc,docID);
-                    docuColumn = false;                
+                    optional += DocumentName(xmlDoc,docID);
+                    firstEntry = false;                
             }
             if (source)
             {
-                if (docuColumn)
+                if (firstEntry)
                 {
                     optional += sourceLine;
-                    docuColumn = false;
+                    firstEntry = false;
                 }
                 else
                 {
@@ -149,10 +149,10 @@ namespace MXReport
             }
             if (variables)
             {
-                if (docuColumn)
+                if (firstEntry)
                 {
                     optional += variablesLine;
-                    docuColumn = false;
+                    firstEntry = false;
                 }
                 else
                 {
@@ -162,10 +162,10 @@ namespace MXReport
             }
             if (authorbool)
             {
-                if (docuColumn)
+                if (firstEntry)
                 {
                     optional += author;
-                    docuColumn = false;
+                    firstEntry = false;
                 }
                 else
                 {
@@ -175,10 +175,10 @@ namespace MXReport
             }
             if (timestamp)
             {
-                if (docuColumn)
+                if (firstEntry)
                 {
                     optional += date;
-                    docuColumn = false;
+                    firstEntry = false;
                 }
                 else
                 {
@@ -186,12 +186,12 @@ namespace MXReport
                     optional += date;
                 }
             }
-            if (wightscore)
+            if (weightscore)
             {
-                if (docuColumn)
+                if (firstEntry)
                 {
                     optional += weight;
-                    docuColumn = false;
+                    firstEntry = false;
                 }
                 else
                 {
@@ -200,7 +200,7 @@ namespace MXReport
                 }
             }
             optional = optional.Substring(0, optional.Length-1);
-            if (source||authorbool||timestamp|| wightscore|| documentBool|| variables)
+            if (source||authorbool||timestamp|| weightscore|| documentBool|| variables)
             {
                 optional += "]";
             }

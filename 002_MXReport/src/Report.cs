@@ -36,12 +36,12 @@ namespace MXReport
         {
             oStreamFile.WriteLine("");
             oStreamFile.WriteLine("Rep start");
-            String test = "";
+            String quotes = "";
             Object oMissing = System.Reflection.Missing.Value;
-            Object Start = -1;
+            Object goToBookmark = -1;
             String templatePath = pfadXML + "dot\\doc.dot";
 
-            Object oTrue = false;
+            Object addToRecentFiles = false;
             oStreamFile.WriteLine("Create Word Application");
             Application wa = new Application();
             wa.DisplayAlerts = WdAlertLevel.wdAlertsNone;
@@ -65,7 +65,6 @@ namespace MXReport
             {
                 oStreamFile.WriteLine("pfadXML+dot exists");
             }
-            Object[] Heading = { 12 };
 
             Int32 nr = 1;
             Int32 filenr = 1;
@@ -75,10 +74,9 @@ namespace MXReport
             XmlNode xmlNodeSet1 = xmlDoc.SelectSingleNode("/MAXQDA/CODESYSTEM");
 
             oStreamFile.WriteLine("Create Word document");
-            String dotpath = pathTemplate;
             Document doc = null;
             System.Security.PermissionSet set = new System.Security.PermissionSet(System.Security.Permissions.PermissionState.None);
-            System.Security.Permissions.FileIOPermission writePermission = new System.Security.Permissions.FileIOPermission(System.Security.Permissions.FileIOPermissionAccess.Write, dotpath);
+            System.Security.Permissions.FileIOPermission writePermission = new System.Security.Permissions.FileIOPermission(System.Security.Permissions.FileIOPermissionAccess.Write, pathTemplate);
             set.AddPermission(writePermission);
             if (set.IsSubsetOf(System.AppDomain.CurrentDomain.PermissionSet))
             {
@@ -88,9 +86,7 @@ namespace MXReport
                 }
                 catch
                 {
-                    var teilstr = "Can't open Word template. Please choose another one. " + "\n\n" + pathTemplate;
-                    var MessageBoxString9 = teilstr;
-                    MessageBox.Show(MessageBoxString9);
+                    MessageBox.Show("Can't open Word template. Please choose another one. " + "\n\n" + pathTemplate);
                     oStreamFile.WriteLine("no Permission for Template Path_");
                     wa.Quit(WdSaveOptions.wdDoNotSaveChanges);
                     wa.Dispose();
@@ -100,9 +96,7 @@ namespace MXReport
             }
             else
             {
-                var teilstr = "Can't open Word template. Please choose another one. " + "\n\n" + pathTemplate;
-                var MessageBoxString9 = teilstr;
-                MessageBox.Show(MessageBoxString9);
+                MessageBox.Show("Can't open Word template. Please choose another one. " + "\n\n" + pathTemplate);
                 oStreamFile.WriteLine("no Permission for Template Path");
                 wa.Quit(WdSaveOptions.wdDoNotSaveChanges);
                 wa.Dispose();
@@ -115,68 +109,67 @@ namespace MXReport
             }
             try
             {
-                wa.Selection.Range.GoTo(Start, oMissing, oMissing, "Date").Delete();
+                wa.Selection.Range.GoTo(goToBookmark, oMissing, oMissing, "Date").Delete();
             }
             catch{}
             try
             {
-                wa.Selection.Range.GoTo(Start, oMissing, oMissing, "Title").Delete();
+                wa.Selection.Range.GoTo(goToBookmark, oMissing, oMissing, "Title").Delete();
             }
             catch { }
             try
             {
-                wa.Selection.Range.GoTo(Start, oMissing, oMissing, "Subtitle").Delete();
+                wa.Selection.Range.GoTo(goToBookmark, oMissing, oMissing, "Subtitle").Delete();
             }
             catch { }
             try
             {
-                wa.Selection.Range.GoTo(Start, oMissing, oMissing, "Image1").Delete();
+                wa.Selection.Range.GoTo(goToBookmark, oMissing, oMissing, "Image1").Delete();
             }
             catch { }
             try
             {
-                wa.Selection.Range.GoTo(Start, oMissing, oMissing, "Image2").Delete();
+                wa.Selection.Range.GoTo(goToBookmark, oMissing, oMissing, "Image2").Delete();
             }
             catch { }
             try
             {
-                wa.Selection.Range.GoTo(Start, oMissing, oMissing, "ContentTable").Delete();
+                wa.Selection.Range.GoTo(goToBookmark, oMissing, oMissing, "ContentTable").Delete();
             }
             catch { }
             try
             {
-                wa.Selection.Range.GoTo(Start, oMissing, oMissing, "DocumentList").Delete();
+                wa.Selection.Range.GoTo(goToBookmark, oMissing, oMissing, "DocumentList").Delete();
             }
             catch { }
             try
             {
-                wa.Selection.Range.GoTo(Start, oMissing, oMissing, "Documents").Delete();
+                wa.Selection.Range.GoTo(goToBookmark, oMissing, oMissing, "Documents").Delete();
             }
             catch { }
             try
             {
-                wa.Selection.Range.GoTo(Start, oMissing, oMissing, "Table").Delete();
+                wa.Selection.Range.GoTo(goToBookmark, oMissing, oMissing, "Table").Delete();
             }
             catch { }
             try
             {
-                wa.Selection.Range.GoTo(Start, oMissing, oMissing, "Codings").Delete();
+                wa.Selection.Range.GoTo(goToBookmark, oMissing, oMissing, "Codings").Delete();
             }
             catch { }
             oStreamFile.WriteLine("deleting template ranges ok");
-            Int32 allpages = (Int32)doc.ComputeStatistics(WdStatistic.wdStatisticPages, oMissing);
+            Int32 allpages = doc.ComputeStatistics(WdStatistic.wdStatisticPages, oMissing);
             for (Int32 cache = 0; cache < allpages; cache++)
             {
-                wa.Selection.Range.GoTo(Start, oMissing, oMissing, "\\Page").Delete();
+                wa.Selection.Range.GoTo(goToBookmark, oMissing, oMissing, "\\Page").Delete();
             }
-            Object dotpath1 = templatePath;
 
             oStreamFile.WriteLine("saving new template path");
-            doc.SaveAs(dotpath1, oMissing, oMissing, oMissing, oTrue, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing);
+            doc.SaveAs(templatePath, oMissing, oMissing, oMissing, addToRecentFiles, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing);
             oStreamFile.WriteLine("saving new template path ok");
 
             if (quote)
-            { test = "\""; }
+            { quotes = "\""; }
 
             try
             {
@@ -227,7 +220,7 @@ namespace MXReport
                     if (Convert.ToInt32(xmlNode1.Attributes.GetNamedItem("id").Value) > 900000000)
                     {
                         wa.Selection.Range.Style = "MQ_Header1";
-                        String imgUrl = xml.Substring(0, (xml.Length - (xml.Length - (xml.LastIndexOf(@"\") + 1)))) + @"Img\emocodes\" + xmlNode1.Attributes.GetNamedItem("id").Value + ".png";
+                        String imgUrl = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + @"Img\emocodes\" + xmlNode1.Attributes.GetNamedItem("id").Value + ".png";
                         if (File.Exists(imgUrl))
                         {
                             wa.Selection.InlineShapes.AddPicture(imgUrl, false, true);
@@ -277,7 +270,7 @@ namespace MXReport
                                         wa.Selection.Range.Style = "MQ_Standard";
                                         String Zeichenfolge1 = xmlNode3.InnerText.TrimEnd();
                                         Zeichenfolge1 = Zeichenfolge1.TrimStart();
-                                        wa.Selection.TypeText(test + Zeichenfolge1 + test);
+                                        wa.Selection.TypeText(quotes + Zeichenfolge1 + quotes);
                                         wa.Selection.TypeParagraph();
 
                                         wa.Selection.Range.Style = "MQ_Source";
@@ -296,7 +289,7 @@ namespace MXReport
                                     }
                                     if (xmlNode3.Attributes.GetNamedItem("type").Value == "0")
                                     {
-                                        string url11 = xml.Substring(0, (xml.Length - (xml.Length - (xml.LastIndexOf(@"\") + 1)))) + xmlNode3.InnerText.Substring(2);
+                                        string url11 = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + xmlNode3.InnerText.Substring(2);
                                         if (File.Exists(url11))
                                         {
                                             wa.Selection.Range.Style = "MQ_Numbering";
@@ -337,7 +330,7 @@ namespace MXReport
 
                                         String Zeichenfolge1 = "<MEDIA>";
                                         Zeichenfolge1 = Zeichenfolge1.TrimStart();
-                                        wa.Selection.TypeText(test + Zeichenfolge1 + test);
+                                        wa.Selection.TypeText(quotes + Zeichenfolge1 + quotes);
                                         wa.Selection.TypeParagraph();
 
                                         wa.Selection.Range.Style = "MQ_Source";
@@ -368,7 +361,7 @@ namespace MXReport
                             if (Convert.ToInt32(xmlNode2.Attributes.GetNamedItem("id").Value) > 900000000)
                             {
                                 wa.Selection.Range.Style = "MQ_Header2";
-                                String imgUrl = xml.Substring(0, (xml.Length - (xml.Length - (xml.LastIndexOf(@"\") + 1)))) + @"Img\emocodes\" + xmlNode2.Attributes.GetNamedItem("id").Value + ".png";
+                                String imgUrl = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + @"Img\emocodes\" + xmlNode2.Attributes.GetNamedItem("id").Value + ".png";
                                 if (File.Exists(imgUrl))
                                 {
                                     wa.Selection.InlineShapes.AddPicture(imgUrl, false, true);
@@ -419,7 +412,7 @@ namespace MXReport
 
                                                 String Zeichenfolge1 = xmlNode5.InnerText.TrimEnd();
                                                 Zeichenfolge1 = Zeichenfolge1.TrimStart();
-                                                wa.Selection.TypeText(test + Zeichenfolge1 + test);
+                                                wa.Selection.TypeText(quotes + Zeichenfolge1 + quotes);
                                                 wa.Selection.TypeParagraph();
 
                                                 wa.Selection.Range.Style = "MQ_Source";
@@ -438,7 +431,7 @@ namespace MXReport
                                             }
                                             if (xmlNode5.Attributes.GetNamedItem("type").Value == "0")
                                             {
-                                                string url11 = xml.Substring(0, (xml.Length - (xml.Length - (xml.LastIndexOf(@"\") + 1)))) + xmlNode5.InnerText.Substring(2);
+                                                string url11 = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + xmlNode5.InnerText.Substring(2);
                                                 if (File.Exists(url11))
                                                 {
                                                     wa.Selection.Range.Style = "MQ_Numbering";
@@ -479,7 +472,7 @@ namespace MXReport
                                                 wa.Selection.Range.Style = "MQ_Standard";
 
                                                 String Zeichenfolge1 = "<MEDIA>";
-                                                wa.Selection.TypeText(test + Zeichenfolge1 + test);
+                                                wa.Selection.TypeText(quotes + Zeichenfolge1 + quotes);
                                                 wa.Selection.TypeParagraph();
 
                                                 wa.Selection.Range.Style = "MQ_Source";
@@ -509,7 +502,7 @@ namespace MXReport
                                     if (Convert.ToInt32(xmlNode4.Attributes.GetNamedItem("id").Value) > 900000000)
                                     {
                                         wa.Selection.Range.Style = "MQ_Header3";
-                                        String imgUrl = xml.Substring(0, (xml.Length - (xml.Length - (xml.LastIndexOf(@"\") + 1)))) + @"Img\emocodes\" + xmlNode4.Attributes.GetNamedItem("id").Value + ".png";
+                                        String imgUrl = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + @"Img\emocodes\" + xmlNode4.Attributes.GetNamedItem("id").Value + ".png";
                                         if (File.Exists(imgUrl))
                                         {
                                             wa.Selection.InlineShapes.AddPicture(imgUrl, false, true);
@@ -562,7 +555,7 @@ namespace MXReport
 
                                                         String Zeichenfolge1 = xmlNode5L4.InnerText.TrimEnd();
                                                         Zeichenfolge1 = Zeichenfolge1.TrimStart();
-                                                        wa.Selection.TypeText(test + Zeichenfolge1 + test);
+                                                        wa.Selection.TypeText(quotes + Zeichenfolge1 + quotes);
                                                         wa.Selection.TypeParagraph();
 
                                                         wa.Selection.Range.Style = "MQ_Source";
@@ -581,7 +574,7 @@ namespace MXReport
                                                     }
                                                     if (xmlNode5L4.Attributes.GetNamedItem("type").Value == "0")
                                                     {
-                                                        string url11 = xml.Substring(0, (xml.Length - (xml.Length - (xml.LastIndexOf(@"\") + 1)))) + xmlNode5L4.InnerText.Substring(2);
+                                                        string url11 = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + xmlNode5L4.InnerText.Substring(2);
                                                         if (File.Exists(url11))
                                                         {
                                                             wa.Selection.Range.Style = "MQ_Numbering";
@@ -621,7 +614,7 @@ namespace MXReport
                                                         wa.Selection.Range.Style = "MQ_Standard";
 
                                                         String Zeichenfolge1 = "<MEDIA>";
-                                                        wa.Selection.TypeText(test + Zeichenfolge1 + test);
+                                                        wa.Selection.TypeText(quotes + Zeichenfolge1 + quotes);
                                                         wa.Selection.TypeParagraph();
                                                         
 
@@ -652,7 +645,7 @@ namespace MXReport
                                             if (Convert.ToInt32(xmlNode4L4.Attributes.GetNamedItem("id").Value) > 900000000)
                                             {
                                                 wa.Selection.Range.Style = "MQ_Header4";
-                                                String imgUrl = xml.Substring(0, (xml.Length - (xml.Length - (xml.LastIndexOf(@"\") + 1)))) + @"Img\emocodes\" + xmlNode4L4.Attributes.GetNamedItem("id").Value + ".png";
+                                                String imgUrl = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + @"Img\emocodes\" + xmlNode4L4.Attributes.GetNamedItem("id").Value + ".png";
                                                 if (File.Exists(imgUrl))
                                                 {
                                                     wa.Selection.InlineShapes.AddPicture(imgUrl, false, true);
@@ -704,7 +697,7 @@ namespace MXReport
                                                                 wa.Selection.Range.Style = "MQ_Standard";
                                                                 String Zeichenfolge1 = xmlNode5L5.InnerText.TrimEnd();
                                                                 Zeichenfolge1 = Zeichenfolge1.TrimStart();
-                                                                wa.Selection.TypeText(test + Zeichenfolge1 + test);
+                                                                wa.Selection.TypeText(quotes + Zeichenfolge1 + quotes);
                                                                 wa.Selection.TypeParagraph();
                                                                 wa.Selection.Range.Style = "MQ_Source";
                                                                 wa.Selection.TypeText(optionalParameter(xmlDoc, Date, xmlNode5L5.Attributes.GetNamedItem("doc_id").Value, xmlNode5L5.Attributes.GetNamedItem("para1").Value, xmlNode5L5.Attributes.GetNamedItem("para2").Value, xmlNode5L5.Attributes.GetNamedItem("author").Value, xmlNode5L5.Attributes.GetNamedItem("weight").Value,
@@ -722,7 +715,7 @@ namespace MXReport
                                                             }
                                                             if (xmlNode5L5.Attributes.GetNamedItem("type").Value == "0")
                                                             {
-                                                                string url11 = xml.Substring(0, (xml.Length - (xml.Length - (xml.LastIndexOf(@"\") + 1)))) + xmlNode5L5.InnerText.Substring(2);
+                                                                string url11 = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + xmlNode5L5.InnerText.Substring(2);
                                                                 if (File.Exists(url11))
                                                                 {
                                                                     wa.Selection.Range.Style = "MQ_Numbering";
@@ -763,7 +756,7 @@ namespace MXReport
                                                                 wa.Selection.Range.Style = "MQ_Standard";
 
                                                                 String Zeichenfolge1 = "<MEDIA>";
-                                                                wa.Selection.TypeText(test + Zeichenfolge1 + test);
+                                                                wa.Selection.TypeText(quotes + Zeichenfolge1 + quotes);
                                                                 wa.Selection.TypeParagraph();
 
                                                                 wa.Selection.Range.Style = "MQ_Source";
@@ -792,7 +785,7 @@ namespace MXReport
                                                     if (Convert.ToInt32(xmlNode4L5.Attributes.GetNamedItem("id").Value) > 900000000)
                                                     {
                                                         wa.Selection.Range.Style = "MQ_Header5";
-                                                        String imgUrl = xml.Substring(0, (xml.Length - (xml.Length - (xml.LastIndexOf(@"\") + 1)))) + @"Img\emocodes\" + xmlNode4L5.Attributes.GetNamedItem("id").Value + ".png";
+                                                        String imgUrl = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + @"Img\emocodes\" + xmlNode4L5.Attributes.GetNamedItem("id").Value + ".png";
                                                         if (File.Exists(imgUrl))
                                                         {
                                                             wa.Selection.InlineShapes.AddPicture(imgUrl, false, true);
@@ -845,7 +838,7 @@ namespace MXReport
                                                                         wa.Selection.Range.Style = "MQ_Standard";
                                                                         String Zeichenfolge1 = xmlNode5L6.InnerText.TrimEnd();
                                                                         Zeichenfolge1 = Zeichenfolge1.TrimStart();
-                                                                        wa.Selection.TypeText(test + Zeichenfolge1 + test);
+                                                                        wa.Selection.TypeText(quotes + Zeichenfolge1 + quotes);
                                                                         wa.Selection.TypeParagraph();
 
                                                                         wa.Selection.Range.Style = "MQ_Source";
@@ -864,7 +857,7 @@ namespace MXReport
                                                                     }
                                                                     if (xmlNode5L6.Attributes.GetNamedItem("type").Value == "0")
                                                                     {
-                                                                        string url11 = xml.Substring(0, (xml.Length - (xml.Length - (xml.LastIndexOf(@"\") + 1)))) + xmlNode5L6.InnerText.Substring(2);
+                                                                        string url11 = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + xmlNode5L6.InnerText.Substring(2);
                                                                         if (File.Exists(url11))
                                                                         {
                                                                             wa.Selection.Range.Style = "MQ_Numbering";
@@ -904,7 +897,7 @@ namespace MXReport
                                                                         wa.Selection.Range.Style = "MQ_Standard";
 
                                                                         String Zeichenfolge1 = "<MEDIA>";
-                                                                        wa.Selection.TypeText(test + Zeichenfolge1 + test);
+                                                                        wa.Selection.TypeText(quotes + Zeichenfolge1 + quotes);
                                                                         wa.Selection.TypeParagraph();
 
                                                                         wa.Selection.Range.Style = "MQ_Source";
@@ -933,7 +926,7 @@ namespace MXReport
                                                             if (Convert.ToInt32(xmlNode4L6.Attributes.GetNamedItem("id").Value) > 900000000)
                                                             {
                                                                 wa.Selection.Range.Style = "MQ_Header6";
-                                                                String imgUrl = xml.Substring(0, (xml.Length - (xml.Length - (xml.LastIndexOf(@"\") + 1)))) + @"Img\emocodes\" + xmlNode4L6.Attributes.GetNamedItem("id").Value + ".png";
+                                                                String imgUrl = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + @"Img\emocodes\" + xmlNode4L6.Attributes.GetNamedItem("id").Value + ".png";
                                                                 if (File.Exists(imgUrl))
                                                                 {
                                                                     wa.Selection.InlineShapes.AddPicture(imgUrl, false, true);
@@ -986,7 +979,7 @@ namespace MXReport
                                                                                 wa.Selection.Range.Style = "MQ_Standard";
                                                                                 String Zeichenfolge1 = xmlNode5L7.InnerText.TrimEnd();
                                                                                 Zeichenfolge1 = Zeichenfolge1.TrimStart();
-                                                                                wa.Selection.TypeText(test + Zeichenfolge1 + test);
+                                                                                wa.Selection.TypeText(quotes + Zeichenfolge1 + quotes);
                                                                                 wa.Selection.TypeParagraph();
 
                                                                                 wa.Selection.Range.Style = "MQ_Source";
@@ -1005,7 +998,7 @@ namespace MXReport
                                                                             }
                                                                             if (xmlNode5L7.Attributes.GetNamedItem("type").Value == "0")
                                                                             {
-                                                                                string url11 = xml.Substring(0, (xml.Length - (xml.Length - (xml.LastIndexOf(@"\") + 1)))) + xmlNode5L7.InnerText.Substring(2);
+                                                                                string url11 = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + xmlNode5L7.InnerText.Substring(2);
                                                                                 if (File.Exists(url11))
                                                                                 {
                                                                                     wa.Selection.Range.Style = "MQ_Numbering";
@@ -1045,7 +1038,7 @@ namespace MXReport
                                                                                 wa.Selection.Range.Style = "MQ_Standard";
 
                                                                                 String Zeichenfolge1 = "<MEDIA>";
-                                                                                wa.Selection.TypeText(test + Zeichenfolge1 + test);
+                                                                                wa.Selection.TypeText(quotes + Zeichenfolge1 + quotes);
                                                                                 wa.Selection.TypeParagraph();
 
                                                                                 wa.Selection.Range.Style = "MQ_Source";
@@ -1074,7 +1067,7 @@ namespace MXReport
                                                                     if (Convert.ToInt32(xmlNode4L7.Attributes.GetNamedItem("id").Value) > 900000000)
                                                                     {
                                                                         wa.Selection.Range.Style = "MQ_Header7";
-                                                                        String imgUrl = xml.Substring(0, (xml.Length - (xml.Length - (xml.LastIndexOf(@"\") + 1)))) + @"Img\emocodes\" + xmlNode4L7.Attributes.GetNamedItem("id").Value + ".png";
+                                                                        String imgUrl = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + @"Img\emocodes\" + xmlNode4L7.Attributes.GetNamedItem("id").Value + ".png";
                                                                         if (File.Exists(imgUrl))
                                                                         {
                                                                             wa.Selection.InlineShapes.AddPicture(imgUrl, false, true);
@@ -1126,7 +1119,7 @@ namespace MXReport
                                                                                         wa.Selection.Range.Style = "MQ_Standard";
                                                                                         String Zeichenfolge1 = xmlNode5L8.InnerText.TrimEnd();
                                                                                         Zeichenfolge1 = Zeichenfolge1.TrimStart();
-                                                                                        wa.Selection.TypeText(test + Zeichenfolge1 + test);
+                                                                                        wa.Selection.TypeText(quotes + Zeichenfolge1 + quotes);
                                                                                         wa.Selection.TypeParagraph();
 
                                                                                         wa.Selection.Range.Style = "MQ_Source";
@@ -1145,7 +1138,7 @@ namespace MXReport
                                                                                     }
                                                                                     if (xmlNode5L8.Attributes.GetNamedItem("type").Value == "0")
                                                                                     {
-                                                                                        string url11 = xml.Substring(0, (xml.Length - (xml.Length - (xml.LastIndexOf(@"\") + 1)))) + xmlNode5L8.InnerText.Substring(2);
+                                                                                        string url11 = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + xmlNode5L8.InnerText.Substring(2);
                                                                                         if (File.Exists(url11))
                                                                                         {
                                                                                             wa.Selection.Range.Style = "MQ_Numbering";
@@ -1185,7 +1178,7 @@ namespace MXReport
                                                                                         wa.Selection.Range.Style = "MQ_Standard";
 
                                                                                         String Zeichenfolge1 = "<MEDIA>";
-                                                                                        wa.Selection.TypeText(test + Zeichenfolge1 + test);
+                                                                                        wa.Selection.TypeText(quotes + Zeichenfolge1 + quotes);
                                                                                         wa.Selection.TypeParagraph();
 
                                                                                         wa.Selection.Range.Style = "MQ_Source";
@@ -1214,7 +1207,7 @@ namespace MXReport
                                                                             if (Convert.ToInt32(xmlNode4L8.Attributes.GetNamedItem("id").Value) > 900000000)
                                                                             {
                                                                                 wa.Selection.Range.Style = "MQ_Header8";
-                                                                                String imgUrl = xml.Substring(0, (xml.Length - (xml.Length - (xml.LastIndexOf(@"\") + 1)))) + @"Img\emocodes\" + xmlNode4L8.Attributes.GetNamedItem("id").Value + ".png";
+                                                                                String imgUrl = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + @"Img\emocodes\" + xmlNode4L8.Attributes.GetNamedItem("id").Value + ".png";
                                                                                 if (File.Exists(imgUrl))
                                                                                 {
                                                                                     wa.Selection.InlineShapes.AddPicture(imgUrl, false, true);
@@ -1267,7 +1260,7 @@ namespace MXReport
                                                                                                 wa.Selection.Range.Style = "MQ_Standard";
                                                                                                 String Zeichenfolge1 = xmlNode5L9.InnerText.TrimEnd();
                                                                                                 Zeichenfolge1 = Zeichenfolge1.TrimStart();
-                                                                                                wa.Selection.TypeText(test + Zeichenfolge1 + test);
+                                                                                                wa.Selection.TypeText(quotes + Zeichenfolge1 + quotes);
                                                                                                 wa.Selection.TypeParagraph();
 
                                                                                                 wa.Selection.Range.Style = "MQ_Source";
@@ -1286,7 +1279,7 @@ namespace MXReport
                                                                                             }
                                                                                             if (xmlNode5L9.Attributes.GetNamedItem("type").Value == "0")
                                                                                             {
-                                                                                                string url11 = xml.Substring(0, (xml.Length - (xml.Length - (xml.LastIndexOf(@"\") + 1)))) + xmlNode5L9.InnerText.Substring(2);
+                                                                                                string url11 = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + xmlNode5L9.InnerText.Substring(2);
                                                                                                 if (File.Exists(url11))
                                                                                                 {
                                                                                                     wa.Selection.Range.Style = "MQ_Numbering";
@@ -1326,7 +1319,7 @@ namespace MXReport
                                                                                                 wa.Selection.Range.Style = "MQ_Standard";
 
                                                                                                 String Zeichenfolge1 = "<MEDIA>";
-                                                                                                wa.Selection.TypeText(test + Zeichenfolge1 + test);
+                                                                                                wa.Selection.TypeText(quotes + Zeichenfolge1 + quotes);
                                                                                                 wa.Selection.TypeParagraph();
 
                                                                                                 wa.Selection.Range.Style = "MQ_Source";
@@ -1355,7 +1348,7 @@ namespace MXReport
                                                                                     if (Convert.ToInt32(xmlNode4L9.Attributes.GetNamedItem("id").Value) > 900000000)
                                                                                     {
                                                                                         wa.Selection.Range.Style = "MQ_Header9";
-                                                                                        String imgUrl = xml.Substring(0, (xml.Length - (xml.Length - (xml.LastIndexOf(@"\") + 1)))) + @"Img\emocodes\" + xmlNode4L9.Attributes.GetNamedItem("id").Value + ".png";
+                                                                                        String imgUrl = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + @"Img\emocodes\" + xmlNode4L9.Attributes.GetNamedItem("id").Value + ".png";
                                                                                         if (File.Exists(imgUrl))
                                                                                         {
                                                                                             wa.Selection.InlineShapes.AddPicture(imgUrl, false, true);
@@ -1407,7 +1400,7 @@ namespace MXReport
                                                                                                         wa.Selection.Range.Style = "MQ_Standard";
                                                                                                         String Zeichenfolge1 = xmlNode5L10.InnerText.TrimEnd();
                                                                                                         Zeichenfolge1 = Zeichenfolge1.TrimStart();
-                                                                                                        wa.Selection.TypeText(test + Zeichenfolge1 + test);
+                                                                                                        wa.Selection.TypeText(quotes + Zeichenfolge1 + quotes);
                                                                                                         wa.Selection.TypeParagraph();
 
                                                                                                         wa.Selection.Range.Style = "MQ_Source";
@@ -1424,7 +1417,7 @@ namespace MXReport
                                                                                                     }
                                                                                                     if (xmlNode5L10.Attributes.GetNamedItem("type").Value == "0")
                                                                                                     {
-                                                                                                        string url11 = xml.Substring(0, (xml.Length - (xml.Length - (xml.LastIndexOf(@"\") + 1)))) + xmlNode5L10.InnerText.Substring(2);
+                                                                                                        string url11 = xml.Substring(0, xml.LastIndexOf(@"\") + 1) + xmlNode5L10.InnerText.Substring(2);
                                                                                                         if (File.Exists(url11))
                                                                                                         {
                                                                                                             wa.Selection.Range.Style = "MQ_Numbering";
@@ -1464,7 +1457,7 @@ namespace MXReport
                                                                                                         wa.Selection.Range.Style = "MQ_Standard";
 
                                                                                                         String Zeichenfolge1 = "<MEDIA>";
-                                                                                                        wa.Selection.TypeText(test + Zeichenfolge1 + test);
+                                                                                                        wa.Selection.TypeText(quotes + Zeichenfolge1 + quotes);
                                                                                                         wa.Selection.TypeParagraph();
 
                                                                                                         wa.Selection.Range.Style = "MQ_Source";
@@ -1509,7 +1502,7 @@ namespace MXReport
                     Object pagepath1 = pfadXML + "doc" + filenr + ".doc";
                     Object format = WdSaveFormat.wdFormatDocument;
                     oStreamFile.WriteLine("saving CodePage: " + pagepath1);
-                    doc_var.SaveAs(pagepath1, format, oMissing, oMissing, oTrue, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing);
+                    doc_var.SaveAs(pagepath1, format, oMissing, oMissing, addToRecentFiles, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing, oMissing);
                     filenr++;
                     doc_var.Close();
                     doc_var = null;

@@ -70,8 +70,7 @@ namespace MXReport
                 pictureBox.SetBounds(175, 10, 50, 43);
                 label.Text = MessageBoxStringPleaseWait;
                 form.BackColor = Color.White;
-                System.Drawing.Font font = new System.Drawing.Font("Arial", 24);
-                label.Font = font;
+                label.Font = new System.Drawing.Font("Arial", 24);
                 label.SetBounds(120, 70, 300,60);
                 form.ClientSize = new Size(400, 150);
                 form.Controls.AddRange(new Control [] {label, pictureBox });
@@ -301,9 +300,9 @@ namespace MXReport
         {
             double version = Convert.ToDouble(application.Version, System.Globalization.CultureInfo.InvariantCulture);
             if (version >= 12)
-                return (".docx");
+                return ".docx";
             else
-                return (".doc");
+                return ".doc";
         }
 
         /// <summary>
@@ -316,10 +315,10 @@ namespace MXReport
 
             Application wordApplication = new Application();
             wordApplication.DisplayAlerts = WdAlertLevel.wdAlertsNone;
-            Document worlDoc;
+            Document wordDoc;
             if (File.Exists(pathTemplate))
             {
-                worlDoc = wordApplication.Documents.Add(pathTemplate);
+                wordDoc = wordApplication.Documents.Add(pathTemplate);
             }
             else
             {
@@ -332,24 +331,24 @@ namespace MXReport
 
             // -1 is WdGoToItem.wdGoToBookmark, so each GoTo with this value jumps to the bookmark
             // named in its last argument.
-            object mfindText = -1;
+            object goToBookmark = -1;
             String findDate = System.DateTime.Now.ToShortDateString();
             // Probe pass: GoTo throws on a missing bookmark. A template lacking any of these nine,
             // or Codings when the export has a code system, is rejected and Word is closed before
             // any text is typed.
             try
             {
-                wordApplication.Selection.GoTo(mfindText, missing, missing, "Date");
-                wordApplication.Selection.GoTo(mfindText, missing, missing, "Title");
-                wordApplication.Selection.GoTo(mfindText, missing, missing, "Subtitle");
-                wordApplication.Selection.GoTo(mfindText, missing, missing, "FrontPageLogo");
-                wordApplication.Selection.GoTo(mfindText, missing, missing, "picture");
-                wordApplication.Selection.GoTo(mfindText, missing, missing, "ContentTable");
-                wordApplication.Selection.GoTo(mfindText, missing, missing, "DocumentList");
-                wordApplication.Selection.GoTo(mfindText, missing, missing, "Documents");
-                wordApplication.Selection.GoTo(mfindText, missing, missing, "Report");
+                wordApplication.Selection.GoTo(goToBookmark, missing, missing, "Date");
+                wordApplication.Selection.GoTo(goToBookmark, missing, missing, "Title");
+                wordApplication.Selection.GoTo(goToBookmark, missing, missing, "Subtitle");
+                wordApplication.Selection.GoTo(goToBookmark, missing, missing, "FrontPageLogo");
+                wordApplication.Selection.GoTo(goToBookmark, missing, missing, "picture");
+                wordApplication.Selection.GoTo(goToBookmark, missing, missing, "ContentTable");
+                wordApplication.Selection.GoTo(goToBookmark, missing, missing, "DocumentList");
+                wordApplication.Selection.GoTo(goToBookmark, missing, missing, "Documents");
+                wordApplication.Selection.GoTo(goToBookmark, missing, missing, "Report");
                 if (xmlDoc.SelectSingleNode("/MAXQDA/CODESYSTEM") != null)
-                    wordApplication.Selection.GoTo(mfindText, missing, missing, "Codings");
+                    wordApplication.Selection.GoTo(goToBookmark, missing, missing, "Codings");
 
             }
             catch
@@ -363,7 +362,7 @@ namespace MXReport
 
             // Each bookmark gets its value typed at the jump target; an empty value types a single
             // space instead.
-            wordApplication.Selection.GoTo(mfindText, missing, missing, "Date");
+            wordApplication.Selection.GoTo(goToBookmark, missing, missing, "Date");
             if (findDate != "")
             {
                 wordApplication.Selection.TypeText(findDate);
@@ -373,7 +372,7 @@ namespace MXReport
                 wordApplication.Selection.TypeText(" ");
             }
 
-            wordApplication.Selection.GoTo(mfindText, missing, missing, "Title");
+            wordApplication.Selection.GoTo(goToBookmark, missing, missing, "Title");
             if (Title != "")
             {
                 wordApplication.Selection.TypeText(Title);
@@ -383,7 +382,7 @@ namespace MXReport
                 wordApplication.Selection.TypeText(" ");
             }
 
-            wordApplication.Selection.GoTo(mfindText, missing, missing, "Subtitle");
+            wordApplication.Selection.GoTo(goToBookmark, missing, missing, "Subtitle");
             if (Subtitle != "")
             {
                 wordApplication.Selection.TypeText(Subtitle);
@@ -395,7 +394,7 @@ namespace MXReport
 
             // A logo or picture is inserted only if its file exists at this point; otherwise a
             // space is typed.
-            wordApplication.Selection.GoTo(mfindText, missing, missing, "FrontPageLogo");
+            wordApplication.Selection.GoTo(goToBookmark, missing, missing, "FrontPageLogo");
             if (pathLogo != "")
             {
                 if (File.Exists(pathLogo))
@@ -412,7 +411,7 @@ namespace MXReport
                 wordApplication.Selection.TypeText(" ");
             }
 
-            wordApplication.Selection.GoTo(mfindText, missing, missing, "picture");
+            wordApplication.Selection.GoTo(goToBookmark, missing, missing, "picture");
             if (pathPicture != "")
             {
                 if (File.Exists(pathPicture))
@@ -429,7 +428,7 @@ namespace MXReport
                 wordApplication.Selection.TypeText(" ");
             }
 
-            wordApplication.Selection.GoTo(mfindText, missing, missing, "ContentTable");
+            wordApplication.Selection.GoTo(goToBookmark, missing, missing, "ContentTable");
             wordApplication.Selection.TypeText(ContentListString);
             // Switches to the footer of the current page and appends "\t\t Page {PAGE} of
             // {NUMPAGES}" with live fields. With the default strings this reads, for example,
@@ -437,11 +436,11 @@ namespace MXReport
             wordApplication.ActiveWindow.ActivePane.View.SeekView = WdSeekView.wdSeekCurrentPageFooter;
             wordApplication.Selection.TypeParagraph();
             wordApplication.ActiveWindow.Selection.TypeText("\t\t " + Page + " ");
-            object missingField = WdFieldType.wdFieldPage;
-            wordApplication.ActiveWindow.Selection.Fields.Add(wordApplication.Selection.Range, missingField, missing, missing);
+            object pageField = WdFieldType.wdFieldPage;
+            wordApplication.ActiveWindow.Selection.Fields.Add(wordApplication.Selection.Range, pageField, missing, missing);
             wordApplication.ActiveWindow.Selection.TypeText(" " + of + " ");
-            object missingNUMPAGES = WdFieldType.wdFieldNumPages;
-            wordApplication.Selection.Fields.Add(wordApplication.Selection.Range, missingNUMPAGES, missing, missing);
+            object numPagesField = WdFieldType.wdFieldNumPages;
+            wordApplication.Selection.Fields.Add(wordApplication.Selection.Range, numPagesField, missing, missing);
 
             // The header gets a tab and the subtitle. The view then returns to the body so the
             // following typing lands in the document.
@@ -450,7 +449,7 @@ namespace MXReport
             wordApplication.ActiveWindow.Selection.TypeText("\t" + Subtitle);
             wordApplication.ActiveWindow.ActivePane.View.SeekView = WdSeekView.wdSeekMainDocument;
 
-            wordApplication.Selection.GoTo(mfindText, missing, missing, "DocumentList");
+            wordApplication.Selection.GoTo(goToBookmark, missing, missing, "DocumentList");
             wordApplication.Selection.TypeText(DocumentsString);
 
             // DocumentList and Report both run before the table of contents update, so it picks up
@@ -460,17 +459,16 @@ namespace MXReport
 
             Report(wordApplication);
             
-            worlDoc.TablesOfContents[1].Update();
-            worlDoc.TablesOfContents[1].UpdatePageNumbers();
+            wordDoc.TablesOfContents[1].Update();
+            wordDoc.TablesOfContents[1].UpdatePageNumbers();
 
-            object filename;
             String tempName = pathOutput+GetDefaultExtension(wordApplication);
             int tempcounter = 1;
             Boolean saved = false;
             // Keeps the export's folder up to and including the last backslash:
             // "C:\data\export.xml" gives "C:\data\". With no backslash LastIndexOf is -1, the
             // prefix is empty and the name is relative to the current directory.
-            String tempfilepath = xml.Substring(0, xml.Length - (xml.Length - (xml.LastIndexOf("\\") + 1)));
+            String tempfilepath = xml.Substring(0, xml.LastIndexOf("\\") + 1);
 
             // A SaveAs failure on a name that is taken moves on to a numbered name:
             // "C:\data\Report.docx", then "Report1.docx", then "Report2.docx". Any other failure
@@ -479,8 +477,7 @@ namespace MXReport
             {
                 try
                 {
-                    filename = tempfilepath+tempName;
-                    worlDoc.SaveAs(filename, missing, missing, missing, missing, missing, missing, missing, missing, missing, missing, missing, missing, missing, missing, missing);
+                    wordDoc.SaveAs(tempfilepath + tempName, missing, missing, missing, missing, missing, missing, missing, missing, missing, missing, missing, missing, missing, missing, missing);
                     saved = true;
                 }
                 catch
@@ -512,17 +509,16 @@ namespace MXReport
         private void DocumentList(Application wordApplication)
         {
             object missing = System.Reflection.Missing.Value;
-            object mfindText = -1;
+            object goToBookmark = -1;
 
-            wordApplication.Selection.GoTo(mfindText, missing, missing, "Documents");
+            wordApplication.Selection.GoTo(goToBookmark, missing, missing, "Documents");
             XmlNode node = xmlDoc.SelectSingleNode("/MAXQDA/DOCUMENTS");
             if (node == null)
                 return;
             foreach (XmlNode node1 in node.ChildNodes)
             {
                 //Document
-                string temp = node1.Attributes["name"].InnerText;
-                wordApplication.Selection.TypeText("\t" + temp);
+                wordApplication.Selection.TypeText("\t" + node1.Attributes["name"].InnerText);
                 wordApplication.Selection.TypeParagraph();
                 //Variables
                 foreach (XmlNode node2 in node1.ChildNodes)
@@ -540,9 +536,9 @@ namespace MXReport
         private void Report(Application wordApplication)
         {
             object missing = System.Reflection.Missing.Value;
-            object mfindText = -1;
+            object goToBookmark = -1;
 
-            wordApplication.Selection.GoTo(mfindText, missing, missing, "Report");
+            wordApplication.Selection.GoTo(goToBookmark, missing, missing, "Report");
             wordApplication.Selection.TypeText(ReportString);
 
             XmlNode node = xmlDoc.SelectSingleNode("/MAXQDA/CODESYSTEM");
@@ -551,7 +547,7 @@ namespace MXReport
             if (node == null)
                 return;
 
-            wordApplication.Selection.GoTo(mfindText, missing, missing, "Codings");
+            wordApplication.Selection.GoTo(goToBookmark, missing, missing, "Codings");
 
             // Each top-level category becomes an MQ_Header1 heading. A child named CODINGS lists
             // its passages directly; any other child is a subcategory with a name attribute and an
@@ -559,7 +555,7 @@ namespace MXReport
             foreach (XmlNode node1 in node.ChildNodes)
             {
                 
-                wordApplication.Selection.Range.Style = ("MQ_Header1");
+                wordApplication.Selection.Range.Style = "MQ_Header1";
                 wordApplication.Selection.TypeText(node1.Attributes["name"].InnerText);
                 wordApplication.Selection.TypeParagraph();
 
@@ -573,7 +569,7 @@ namespace MXReport
                         {
                             foreach (XmlNode node4 in node3.ChildNodes)
                             {
-                                wordApplication.Selection.Range.Style = ("MQ_Standard");
+                                wordApplication.Selection.Range.Style = "MQ_Standard";
                                 // A passage whose text is the path of an existing file is inserted
                                 // as a picture after a tab, unnumbered. Any other text is preceded
                                 // by "n." and a manual line break (\v).
@@ -602,14 +598,14 @@ namespace MXReport
                     }
                     else
                     {
-                        wordApplication.Selection.Range.Style = ("MQ_Header2");
+                        wordApplication.Selection.Range.Style = "MQ_Header2";
                         wordApplication.Selection.TypeText(node2.Attributes["name"].InnerText);
                         wordApplication.Selection.TypeParagraph();
                         foreach (XmlNode node3 in node2.ChildNodes)
                         {
                             foreach (XmlNode node4 in node3.ChildNodes)
                             {
-                                wordApplication.Selection.Range.Style = ("MQ_Standard");
+                                wordApplication.Selection.Range.Style = "MQ_Standard";
                                 if (File.Exists(node4.InnerText))
                                 {
                                     wordApplication.Selection.TypeText("\t");
