@@ -9,8 +9,7 @@ using ZenviNix.DocMax.OutlookAddIn.DocMax;
 using ZenviNix.DocMax.OutlookAddIn.Properties;
 using ZenviNix.DocMax.OutlookAddIn.Wrappers;
 using ZenviNix.FileFormat.Office;
-using Func = System.Func<string, ZenviNix.DocMax.OutlookAddIn.Wrappers.IMailItemWrapper>;
-using MhtmlUtils = ZenviNix.FileFormat.Office.MhtmlUtils;
+using MailItemLoader = System.Func<string, ZenviNix.DocMax.OutlookAddIn.Wrappers.IMailItemWrapper>;
 
 namespace ZenviNix.DocMax.OutlookAddIn
 {
@@ -30,7 +29,7 @@ namespace ZenviNix.DocMax.OutlookAddIn
         }
 
         public static bool AddEmailsToDocMax(IExplorerWrapper explorerWrapper, bool additionalDetailsRequired,
-            EmailAttachmentOptions attachmentOptions, bool addCategory, Func loadMailItem)
+            EmailAttachmentOptions attachmentOptions, bool addCategory, MailItemLoader loadMailItem)
         {
             Log.WriteTrace("Start: AddEmailsToDocMax from an explorer window. additionalDetailsRequired: {0}, addCategory: {1}",
                 additionalDetailsRequired, addCategory);
@@ -44,7 +43,7 @@ namespace ZenviNix.DocMax.OutlookAddIn
         }
 
         public static bool AddEmailToDocMax(IInspectorWrapper inspectorWrapper, bool additionalDetailsRequired,
-            EmailAttachmentOptions attachmentOptions, bool addCategory, Func loadMailItem)
+            EmailAttachmentOptions attachmentOptions, bool addCategory, MailItemLoader loadMailItem)
         {
             Log.WriteTrace("Start: AddEmailToDocMax from an inspector. additionalDetailsRequired: {0}, addCategory: {1}",
                 additionalDetailsRequired, addCategory);
@@ -59,7 +58,7 @@ namespace ZenviNix.DocMax.OutlookAddIn
         }
 
         public static bool AddEmailToDocMax(IMailItemWrapper mailItem, bool additionalDetailsRequired,
-            EmailAttachmentOptions attachmentOptions, bool addCategory, Func loadMailItem)
+            EmailAttachmentOptions attachmentOptions, bool addCategory, MailItemLoader loadMailItem)
         {
             Log.WriteTrace("Start: AddEmailToDocMax using a mail item. additionalDetailsRequired: {0}, addCategory: {1}",
                 additionalDetailsRequired, addCategory);
@@ -74,7 +73,7 @@ namespace ZenviNix.DocMax.OutlookAddIn
         }
 
         public static bool AddAttachmentsToDocMax(IExplorerWrapper explorerWrapper, bool additionalDetailsRequired,
-            EmailAttachmentOptions attachmentOptions, bool addCategory, Func loadMailItem)
+            EmailAttachmentOptions attachmentOptions, bool addCategory, MailItemLoader loadMailItem)
         {
             Log.WriteTrace("Start: AddAttachmentsToDocMax from an explorer window. additionalDetailsRequired: {0}, addCategory: {1}",
                 additionalDetailsRequired, addCategory);
@@ -88,7 +87,7 @@ namespace ZenviNix.DocMax.OutlookAddIn
         }
 
         public static bool AddAttachmentsToDocMax(IInspectorWrapper inspectorWrapper, bool additionalDetailsRequired,
-            EmailAttachmentOptions attachmentOptions, bool addCategory, Func loadMailItem)
+            EmailAttachmentOptions attachmentOptions, bool addCategory, MailItemLoader loadMailItem)
         {
             Log.WriteTrace("Start: AddAttachmentsToDocMax from an inspector window. additionalDetailsRequired: {0}, addCategory: {1}",
                 additionalDetailsRequired, addCategory);
@@ -102,7 +101,7 @@ namespace ZenviNix.DocMax.OutlookAddIn
         }
 
         public static bool AddAttachmentsToDocMax(IAttachmentSelectionWrapper attachmentSelectionWrapper, bool additionalDetailsRequired,
-            EmailAttachmentOptions attachmentOptions, bool addCategory, Func loadMailItem)
+            EmailAttachmentOptions attachmentOptions, bool addCategory, MailItemLoader loadMailItem)
         {
             Log.WriteTrace("Start: AddAttachmentsToDocMax from attachment selection. additionalDetailsRequired: {0}, addCategory: {1}",
                 additionalDetailsRequired, addCategory);
@@ -112,7 +111,7 @@ namespace ZenviNix.DocMax.OutlookAddIn
         }
 
         private static bool AddEmailsToDocMax(List<IMailItemWrapper> mailItemWrapperList, bool additionalDetailsRequired,
-            EmailAttachmentOptions attachmentOptions, bool addCategory, Func loadMailItem)
+            EmailAttachmentOptions attachmentOptions, bool addCategory, MailItemLoader loadMailItem)
         {
             var success = true;
             Log.WriteTrace("Requested to add {0} emails.", mailItemWrapperList.Count);
@@ -127,13 +126,13 @@ namespace ZenviNix.DocMax.OutlookAddIn
         }
 
         private static bool AddAttachmentsToDocMax(IAttachmentSelector attachmentSelector, bool additionalDetailsRequired,
-            EmailAttachmentOptions attachmentOptions, bool addCategory, Func loadMailItem)
+            EmailAttachmentOptions attachmentOptions, bool addCategory, MailItemLoader loadMailItem)
         {
             return AddAttachmentsToDocMaxInternal(attachmentSelector.SelectedAttachments, additionalDetailsRequired, attachmentOptions, addCategory, loadMailItem);
         }
 
         public static bool AddAttachmentsToDocMaxInternal(IAttachmentSelectionWrapper attachmentSelectionWrapper, bool additionalDetailsRequired,
-            EmailAttachmentOptions attachmentOptions, bool addCategory, Func loadMailItem)
+            EmailAttachmentOptions attachmentOptions, bool addCategory, MailItemLoader loadMailItem)
         {
             var success = true;
             var attachmentWrapperList = attachmentSelectionWrapper.Attachments.ToList();
@@ -152,7 +151,7 @@ namespace ZenviNix.DocMax.OutlookAddIn
         private readonly string _RequestDriveManagerReference;
         private readonly long _RequestProfileId;
 
-        private readonly Func _loadMailItem;
+        private readonly MailItemLoader _loadMailItem;
 
         private readonly List<IMailItemWrapper> _mailItemWrapperList;
         private bool _error;
@@ -172,7 +171,7 @@ namespace ZenviNix.DocMax.OutlookAddIn
         private List<string> _tempFolders = new List<string>();
 
         private DocumentAdder(bool additionalDetailsRequired, EmailAttachmentOptions attachmentOptions,
-            bool addCategory, Func loadMailItem)
+            bool addCategory, MailItemLoader loadMailItem)
         {
             _RequestOptionFlags = TranslateOptions(additionalDetailsRequired, attachmentOptions);
             _RequestDriveManagerReference = DocMaxOutlookGlobals.Instance.CurrentBCMaxDrive.ManagerReference;
@@ -188,7 +187,7 @@ namespace ZenviNix.DocMax.OutlookAddIn
         }
 
         private DocumentAdder(bool additionalDetailsRequired, EmailAttachmentOptions attachmentOptions,
-            bool addCategory, List<IMailItemWrapper> mailItemWrapperList, Func loadMailItem)
+            bool addCategory, List<IMailItemWrapper> mailItemWrapperList, MailItemLoader loadMailItem)
             : this(additionalDetailsRequired, attachmentOptions, addCategory, loadMailItem)
         {
             _mailItemWrapperList = mailItemWrapperList;
@@ -197,7 +196,7 @@ namespace ZenviNix.DocMax.OutlookAddIn
 
         private DocumentAdder(bool additionalDetailsRequired, EmailAttachmentOptions attachmentOptions,
             bool addCategory, IAttachmentSelectionWrapper attachmentSelectionWrapper,
-            List<IAttachmentWrapper> attachmentWrapperList, Func loadMailItem)
+            List<IAttachmentWrapper> attachmentWrapperList, MailItemLoader loadMailItem)
             : this(additionalDetailsRequired, attachmentOptions, addCategory, loadMailItem)
         {
             _attachmentsOnly = true;

@@ -295,7 +295,7 @@ namespace ZenviNix.DocMax.OutlookAddIn
 		        return _ButtonRefs.Single(br => br.IsEqual(button)).RefType;
 		        }
 
-	        public Explorer GetExplorerWrapperForControl(CommandBarButton button)
+	        public Explorer GetExplorerForControl(CommandBarButton button)
 		        {
 		        return _ButtonRefs.FirstOrDefault(cr => cr.IsEqual(button)).Explorer;
 		        }
@@ -866,7 +866,7 @@ namespace ZenviNix.DocMax.OutlookAddIn
 
 	    private ExplorerWrapper GetExplorerWrapperForControl(CommandBarButton button)
 		    {
-		    return new ExplorerWrapper(_ControlManager.GetExplorerWrapperForControl(button));
+		    return new ExplorerWrapper(_ControlManager.GetExplorerForControl(button));
 		    }
 
 	    #region Outlook 2007 Events

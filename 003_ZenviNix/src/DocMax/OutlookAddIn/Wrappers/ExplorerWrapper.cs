@@ -129,7 +129,7 @@ namespace ZenviNix.DocMax.OutlookAddIn.Wrappers
         /// </summary>
         public MailItemWrapper GetActiveInlineResponse()
         {
-            return new MailItemWrapper((MailItem)(object)Explorer.ActiveInlineResponse);
+            return new MailItemWrapper((MailItem)Explorer.ActiveInlineResponse);
         }
 
         IMailItemWrapper IExplorerWrapper.GetActiveInlineResponse()

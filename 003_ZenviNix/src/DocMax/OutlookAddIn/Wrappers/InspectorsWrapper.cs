@@ -50,7 +50,7 @@ namespace ZenviNix.DocMax.OutlookAddIn.Wrappers
         {
             // The wrapper is disposed as soon as the handlers return. Handlers must not keep it,
             // or its MailItemWrapper, for later use.
-            using (InspectorWrapper inspectorWrapper = new InspectorWrapper((Inspector)(object)inspector))
+            using (InspectorWrapper inspectorWrapper = new InspectorWrapper((Inspector)inspector))
             {
                 if (this.NewInspector != null)
                 {

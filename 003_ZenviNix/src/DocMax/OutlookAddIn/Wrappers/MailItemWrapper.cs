@@ -184,7 +184,7 @@ namespace ZenviNix.DocMax.OutlookAddIn.Wrappers
 
             // Disposing this wrapper at the end of the block passes session to
             // ThisAddIn.ReleaseComObject.
-            using (NameSpaceWrapper nameSpaceWrapper = new NameSpaceWrapper((NameSpace)(object)session))
+            using (NameSpaceWrapper nameSpaceWrapper = new NameSpaceWrapper((NameSpace)session))
             {
                 if (nameSpaceWrapper.OpenSharedItem(path) is object item)
                 {
@@ -425,7 +425,7 @@ namespace ZenviNix.DocMax.OutlookAddIn.Wrappers
             get
             {
                 // RTFBody comes back as object, so the cast to the byte array goes through object.
-                return (byte[])(object)this.MailItem.RTFBody;
+                return (byte[])this.MailItem.RTFBody;
             }
         }
 
