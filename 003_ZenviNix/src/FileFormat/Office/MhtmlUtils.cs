@@ -43,35 +43,35 @@ namespace ZenviNix.FileFormat.Office
 
             while ((endIndex = FindLine(mhtmlLines, boundary, startIndex + 1)) >= 0)
             {
-                var bsi = startIndex;
+                var partStartIndex = startIndex;
 
                 startIndex = endIndex;
 
-                var tempContentType = GetSetting(mhtmlLines, "Content-Type:", bsi, endIndex);
-                bool isHtml = tempContentType.StartsWith("text/html", StringComparison.OrdinalIgnoreCase);
-                bool isQuotedPrintable = GetSetting(mhtmlLines, "Content-Transfer-Encoding:", bsi, endIndex).StartsWith("quoted-printable", StringComparison.OrdinalIgnoreCase);
-                bool isBase64Encoded = GetSetting(mhtmlLines, "Content-Transfer-Encoding:", bsi, endIndex).StartsWith("base64", StringComparison.OrdinalIgnoreCase);
+                var partContentType = GetSetting(mhtmlLines, "Content-Type:", partStartIndex, endIndex);
+                bool isHtml = partContentType.StartsWith("text/html", StringComparison.OrdinalIgnoreCase);
+                bool isQuotedPrintable = GetSetting(mhtmlLines, "Content-Transfer-Encoding:", partStartIndex, endIndex).StartsWith("quoted-printable", StringComparison.OrdinalIgnoreCase);
+                bool isBase64Encoded = GetSetting(mhtmlLines, "Content-Transfer-Encoding:", partStartIndex, endIndex).StartsWith("base64", StringComparison.OrdinalIgnoreCase);
 
                 if (isHtml)
                 {
                     //nextline isn't lined up with header, so skip
-                    bsi++;
+                    partStartIndex++;
 
-                    for (var tempIndex = bsi; tempIndex < endIndex; tempIndex++)
+                    for (var tempIndex = partStartIndex; tempIndex < endIndex; tempIndex++)
                     {
                         if (string.IsNullOrWhiteSpace(mhtmlLines[tempIndex]))
                         {
-                            bsi = tempIndex;
+                            partStartIndex = tempIndex;
                             break;
                         }
                     }
 
                     //The first line isn't being blanked out in some cases, so keep looping one more
-                    for (var tempIndex = bsi; tempIndex < endIndex; tempIndex++)
+                    for (var tempIndex = partStartIndex; tempIndex < endIndex; tempIndex++)
                     {
                         if (!string.IsNullOrWhiteSpace(mhtmlLines[tempIndex]))
                         {
-                            bsi = tempIndex;
+                            partStartIndex = tempIndex;
                             break;
                         }
                     }
@@ -80,7 +80,7 @@ namespace ZenviNix.FileFormat.Office
                     {
                         //Join all lines together
                         var sb = new StringBuilder();
-                        for (var tempIndex = bsi; tempIndex < endIndex; tempIndex++)
+                        for (var tempIndex = partStartIndex; tempIndex < endIndex; tempIndex++)
                         {
                             //Check for soft returns at the end of the line
 
@@ -111,15 +111,15 @@ namespace ZenviNix.FileFormat.Office
 
                         encodedHtml = ValidateHttpImages(encodedHtml);
 
-                        mhtmlLines[bsi] = encodedHtml;
+                        mhtmlLines[partStartIndex] = encodedHtml;
                     }
                     else if (isBase64Encoded)
                     {
-                        var linesToCombine = mhtmlLines.Skip(bsi).Take(endIndex - bsi);
+                        var linesToCombine = mhtmlLines.Skip(partStartIndex).Take(endIndex - partStartIndex);
                         var encodedLine = string.Join("", linesToCombine);
 
                         //convert from base64 to text in the part's charset
-                        var charset = Regex.Match(tempContentType, "charset=\"?([^\";]+)", RegexOptions.IgnoreCase).Groups[1].Value;
+                        var charset = Regex.Match(partContentType, "charset=\"?([^\";]+)", RegexOptions.IgnoreCase).Groups[1].Value;
                         var encoding = charset == "" ? Encoding.UTF8 : Encoding.GetEncoding(charset);
                         var bytes = Convert.FromBase64String(encodedLine);
                         var encodedHtml = encoding.GetString(bytes);
@@ -136,11 +136,11 @@ namespace ZenviNix.FileFormat.Office
                         encodedHtml = Convert.ToBase64String(bytes);
 
                         //add the html back into the file lines
-                        mhtmlLines[bsi] = encodedHtml;
+                        mhtmlLines[partStartIndex] = encodedHtml;
                     }
 
                     //remove the rest of the lines - They were causing tons of blank lines to be displayed in browser
-                    mhtmlLines = RemoveLines(mhtmlLines, bsi + 1, endIndex);
+                    mhtmlLines = RemoveLines(mhtmlLines, partStartIndex + 1, endIndex);
                     break;
                 }
             }
