@@ -424,7 +424,7 @@ namespace ZenviNix.DocMax.OutlookAddIn.Wrappers
         {
             get
             {
-                // RTFBody comes back as object, so the cast to the byte array goes through object.
+                // RTFBody comes back as object, so it is cast to the byte array.
                 return (byte[])this.MailItem.RTFBody;
             }
         }
